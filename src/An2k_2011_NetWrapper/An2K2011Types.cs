@@ -307,6 +307,14 @@ namespace An2k_2011_NetWrapper
 
         public const int CODE_PNG = 6;
     }
+
+    /// <summary>
+    /// Record types as the native record struct holds them (NW_AN2K_AN2007_RECORDS.NW_TYPE_1_ID).
+    /// </summary>
+    public enum An2kRecordType
+    {
+        an2kRecType1 = 1
+    }
     #endregion AN2K 2011 Approved Table Definitions
 
     #region An2k2011 Field Definitions

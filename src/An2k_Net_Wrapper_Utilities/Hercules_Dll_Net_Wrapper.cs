@@ -5,55 +5,6 @@ using System.Runtime.InteropServices;
 namespace An2k_Net_Wrapper_Utilities
 {
     /// <summary>
-    /// Mirrors the native record layout field by field, so the order, types and sequential layout
-    /// must not change or Marshal.PtrToStructure reads the wrong offsets.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    public struct AN2K_Record
-    {
-        public uint type;
-        public int num_fields;
-        /// <summary>
-        /// Native pointers owned by the library; free the whole record through
-        /// free_ANSI_NIST_record rather than releasing these individually.
-        /// </summary>
-        public IntPtr newFields;
-        public IntPtr new_image;
-        public int newImageLen;
-        public IntPtr oldFields;
-        public int oldImageOffset;
-        public int oldImageLen;
-        /// <summary>
-        /// A single byte on both sides; widening it to bool or int would shift the marshalled size
-        /// of the struct.
-        /// </summary>
-        public byte imageLoaded;
-    };
-
-    /// <summary>
-    /// Top-level transaction as the native side sees it: a count followed by a pointer to the
-    /// record array.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    public struct AN2K_Struct
-    {
-        public int num_records;
-        public IntPtr records;
-    };
-
-    /// <summary>
-    /// The finger and amp pointers are parallel native arrays of num_amps entries each, so entry i
-    /// of one pairs with entry i of the other.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    public struct AN2K_FingerAmpList
-    {
-        public uint num_amps;		/* number of fingerprint amputations */
-        public IntPtr finger;	        /* finger position: [1-10] or [10...19] */
-        public IntPtr amp;		/* amputation/unable to print codes */
-    };
-
-    /// <summary>
     /// Raw P/Invoke entry points into AN2K_LIB.dll. Most return an int status; the NW_AN2K_ERRORS
     /// values give the codes. Every IntPtr handed back by the library must go to the matching free_
     /// function.
