@@ -1180,9 +1180,6 @@ namespace AN2K_NET_WRAPPER
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
                 }
 
-                //Copy the AN2K Structure
-                An2k_Net_Wrapper_Utilities.AN2K_Struct ansiNist = (An2k_Net_Wrapper_Utilities.AN2K_Struct)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ptrRet, typeof(An2k_Net_Wrapper_Utilities.AN2K_Struct));
-
                 //Calls the low level function
                 res = An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.delete_ANSI_NIST_record(RecordIndex, ptrRet);
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
@@ -1193,6 +1190,9 @@ namespace AN2K_NET_WRAPPER
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_delete_ANSI_NIST_record, Low level: delete_ANSI_NIST_record() returned " + res;
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
                 }
+
+                //Copy the AN2K Structure, read after the delete so that it no longer counts the deleted record
+                An2k_Net_Wrapper_Utilities.AN2K_Struct ansiNist = (An2k_Net_Wrapper_Utilities.AN2K_Struct)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ptrRet, typeof(An2k_Net_Wrapper_Utilities.AN2K_Struct));
 
                 //Writes the buffer
                 IntPtr appBuffer = System.IntPtr.Zero;

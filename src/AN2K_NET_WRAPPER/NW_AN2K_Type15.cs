@@ -72,8 +72,7 @@ namespace AN2K_NET_WRAPPER
                         double res_ppmm;
 
                         IntPtr pq_ptr = IntPtr.Zero;
-                        // pq_ptr_ptr is read back later to find the quality list. The call below
-                        // passes pq_ptr itself, which is still zero at that point.
+                        // pq_ptr_ptr is read back later to find the quality list.
                         IntPtr pq_ptr_ptr = An2k_Utils.MarshalToPointer(pq_ptr);
 
                         int i = NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
@@ -82,7 +81,7 @@ namespace AN2K_NET_WRAPPER
                         // ip_ptr, imp, sp, comm, ppos or pq_ptr_ptr.
                         if ((i = An2kdll_NetWrapper.Get_EFTStype15_Info(ref rec, ip_ptr,
                             out size, out w, out h, out pixel_depth, out res_ppmm, imp, 
-                            out imp_int, sp, comm, ppos, pq_ptr)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
+                            out imp_int, sp, comm, ppos, pq_ptr_ptr)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                         {
                             NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Get_EFTStype14_Info returned: " + i.ToString();
                             return null;
