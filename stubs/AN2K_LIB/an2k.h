@@ -102,6 +102,7 @@ void free_item(ITEM *item);
 void free_subfield(SUBFIELD *subfield);
 void free_field(FIELD *field);
 void free_record(RECORD *record);
+void free_ansi_nist(ANSI_NIST *ansi_nist);
 void free_list(LIST *list);
 
 char *dup_text(const char *text);

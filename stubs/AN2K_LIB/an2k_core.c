@@ -573,7 +573,7 @@ static int parse_binary(const unsigned char *buf, int avail, unsigned int type, 
     return AN2K_OK;
 }
 
-static void free_ansi_nist(ANSI_NIST *ansi_nist)
+void free_ansi_nist(ANSI_NIST *ansi_nist)
 {
     if (ansi_nist == NULL)
         return;
