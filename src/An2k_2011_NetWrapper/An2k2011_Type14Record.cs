@@ -510,6 +510,9 @@ namespace An2k_2011_NetWrapper
                     return result;
                 }
 
+                FingerprintCaptureDate = new An2k2011_Date();
+                FingerprintCaptureDate.FromCStruct(fingerprintCaptureDateStruct);
+
                 //Convert the Int to Bool
                 if (stitchedImage != 0)
                     StitchedImageFlag = true;

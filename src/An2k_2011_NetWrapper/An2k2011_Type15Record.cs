@@ -386,6 +386,9 @@ namespace An2k_2011_NetWrapper
                     return ret;
                 }
 
+                PalmprintCaptureDate = new An2k2011_Date();
+                PalmprintCaptureDate.FromCStruct(palmprintCaptureDate_c);
+
                 // convert and save SourceAgency into a .NET formatted field
                 sourceAgencyHandler = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(sourceAgencyHandlerPtr, typeof(IntPtr));
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceAgencyHandlerPtr);

@@ -107,6 +107,7 @@ namespace An2k_2011_NetWrapper
             // The inherited fields are set only after the image copy succeeded. The position slots
             // are rebuilt the same way as in Create.
             recordCompressionAlgorithm = CompressionAlgorithm;
+            recordFgp = new byte[6];
             recordFgp[0] = Fgp;
             for (int pos = 1; pos < 6; pos++)
             {

@@ -105,7 +105,8 @@ void free_record(RECORD *record);
 void free_ansi_nist(ANSI_NIST *ansi_nist);
 void free_list(LIST *list);
 
-char *dup_text(const char *text);
+int has_text(const char *text);
+const char *text_or_empty(const char *text);
 int take_text(const RECORD *record, unsigned int field_int, int subfield, int item, char **out);
 void copy_out(char *dst, int size, const char *src);
 void today(char date[9]);

@@ -324,9 +324,14 @@ void free_list(LIST *list)
 
 /* ---------------------------------------------------------------- small helpers */
 
-char *dup_text(const char *text)
+int has_text(const char *text)
 {
-    return text != NULL ? strdup(text) : NULL;
+    return text != NULL && *text != 0;
+}
+
+const char *text_or_empty(const char *text)
+{
+    return text != NULL ? text : "";
 }
 
 /* Stores a malloc'd copy of an item's text in *out; an absent item leaves *out untouched. */
@@ -797,11 +802,6 @@ EXPORT int rec_copy(RECORD *dst, const RECORD *src)
     *dst = *copy;
     free(copy);
     return AN2K_OK;
-}
-
-static int has_text(const char *text)
-{
-    return text != NULL && *text != 0;
 }
 
 EXPORT int Create_ANSI_NIST(ANSI_NIST **oansi_nist, int version, const char *tot, int priority, const char *dai,

@@ -14,11 +14,6 @@ const int SEG_LAYOUT[] = {3, 5, 5, 5, 5, -1}; /* FRC, LHC, RHC, TVC, BVC */
 const int NQM_LAYOUT[] = {3, 2, -1};         /* FRC, NQM */
 const int ALT_LAYOUT[] = {3, 4, 6, 6, -1};   /* FRC, QVU, QAV, QAP */
 
-static const char *text_or_empty(const char *text)
-{
-    return text != NULL ? text : "";
-}
-
 static void remove_field(RECORD *record, unsigned int field_int)
 {
     for (int i = 0; i < record->num_fields; i++)
