@@ -241,7 +241,7 @@ EXPORT int Get_EFTStype14_Info(const RECORD *record, unsigned char **image, int 
     positions = find_field(record, 13);
     for (int i = 0; positions != NULL && i < positions->num_subfields && i < 6; i++)
     {
-        char code[4];
+        char code[12];
         snprintf(code, sizeof(code), "%03d", item_int(record, 13, i, 0, 0) % 1000);
         memcpy(fgp + 3 * i, code, 3);
     }
