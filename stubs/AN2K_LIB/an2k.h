@@ -93,6 +93,10 @@ int insert_record(ANSI_NIST *ansi_nist, RECORD *record, int index);
 FIELD *find_field(const RECORD *record, unsigned int field_int);
 const char *item_text(const RECORD *record, unsigned int field_int, int subfield, int item);
 int item_int(const RECORD *record, unsigned int field_int, int subfield, int item, int absent);
+float item_float(const RECORD *record, unsigned int field_int);
+RECORD *new_image_record(unsigned int type, int idc, int impression, const char *source, const char *date, int w, int h,
+                         int slc, int thps, int tvps, const char *compression, int bpx, const char *position,
+                         const char *comment, const unsigned char *image, int len);
 int set_field(RECORD *record, unsigned int field_int, const char *format, ...);
 int add_entry(RECORD *record, unsigned int field_int, const char *format, ...);
 int set_image(RECORD *record, const unsigned char *image, int len);
@@ -104,6 +108,8 @@ void free_field(FIELD *field);
 void free_record(RECORD *record);
 void free_ansi_nist(ANSI_NIST *ansi_nist);
 void free_list(LIST *list);
+int new_transaction(ANSI_NIST **oansi_nist, int version, const char *tot, const char *date, int priority, const char *dai,
+                    const char *ori, const char *tcn, const char *tcr, float nsr, float ntr);
 
 int has_text(const char *text);
 const char *text_or_empty(const char *text);

@@ -66,38 +66,28 @@ EXPORT int GB_AN2011_CreateAnsiNistStruct(ANSI_NIST **oansi_nist, const char *to
                                          const char *encoding_version, const APS_2011 *aps, int aps_num,
                                          const char *dan, const char *oan)
 {
-    ANSI_NIST *ansi_nist;
     RECORD *record;
-    int failed;
-    if (oansi_nist == NULL || dat == NULL || !has_text(tot) || !has_text(dai) || !has_text(ori) || !has_text(tcn))
+    char date[40];
+    int res;
+    if (dat == NULL)
         return AN2K_BAD_PARAMETER;
-    if ((ansi_nist = calloc(1, sizeof(ANSI_NIST))) == NULL || (record = new_record(1)) == NULL)
+    snprintf(date, sizeof(date), "%04d%02d%02d", dat->year, dat->month, dat->day);
+    if ((res = new_transaction(oansi_nist, 500, tot, date, priority, dai, ori, tcn, tcr, nsr, ntr)) != AN2K_OK)
+        return res;
+    record = (*oansi_nist)->records[0];
+    res = (has_text(domain_name) && set_field(record, 13, has_text(domain_version) ? "%s\x1f%s" : "%s", domain_name, domain_version)) ||
+          (gmt != NULL && gmt->year > 0 &&
+           set_field(record, 14, "%04d%02d%02d%02d%02d%02dZ", gmt->year, gmt->month, gmt->day, gmt->hour, gmt->minute, gmt->second)) ||
+          (encoding_index >= 0 && set_field(record, 15, has_text(encoding_version) ? "%d\x1f%s\x1f%s" : "%d\x1f%s", encoding_index,
+                                            text_or_empty(encoding_name), encoding_version)) ||
+          ((dan != NULL || oan != NULL) && set_field(record, 17, "%s\x1f%s", text_or_empty(dan), text_or_empty(oan)));
+    for (int i = 0; !res && aps != NULL && i < aps_num; i++)
+        res = add_entry(record, 16, "%s\x1f%s\x1f%s", text_or_empty(aps[i].org), text_or_empty(aps[i].name), text_or_empty(aps[i].version));
+    if (res)
     {
-        free(ansi_nist);
+        free_ansi_nist(*oansi_nist);
         return AN2K_MEMORY;
     }
-    failed = set_field(record, 1, "0") || set_field(record, 2, "0500") || set_field(record, 3, "1\x1f" "0") ||
-             set_field(record, 4, "%s", tot) || set_field(record, 5, "%04d%02d%02d", dat->year, dat->month, dat->day) ||
-             (priority > 0 && set_field(record, 6, "%d", priority)) || set_field(record, 7, "%s", dai) ||
-             set_field(record, 8, "%s", ori) || set_field(record, 9, "%s", tcn) ||
-             (has_text(tcr) && set_field(record, 10, "%s", tcr)) || set_field(record, 11, "%05.2f", nsr) ||
-             set_field(record, 12, "%05.2f", ntr) ||
-             (has_text(domain_name) && set_field(record, 13, has_text(domain_version) ? "%s\x1f%s" : "%s", domain_name, domain_version)) ||
-             (gmt != NULL && gmt->year > 0 &&
-              set_field(record, 14, "%04d%02d%02d%02d%02d%02dZ", gmt->year, gmt->month, gmt->day, gmt->hour, gmt->minute, gmt->second)) ||
-             (encoding_index >= 0 && set_field(record, 15, has_text(encoding_version) ? "%d\x1f%s\x1f%s" : "%d\x1f%s", encoding_index,
-                                               text_or_empty(encoding_name), encoding_version)) ||
-             ((dan != NULL || oan != NULL) && set_field(record, 17, "%s\x1f%s", text_or_empty(dan), text_or_empty(oan)));
-    for (int i = 0; !failed && aps != NULL && i < aps_num; i++)
-        failed = add_entry(record, 16, "%s\x1f%s\x1f%s", text_or_empty(aps[i].org), text_or_empty(aps[i].name), text_or_empty(aps[i].version));
-    if (failed || insert_record(ansi_nist, record, 0))
-    {
-        free_record(record);
-        free_ansi_nist(ansi_nist);
-        return AN2K_MEMORY;
-    }
-    ansi_nist->version = 500;
-    *oansi_nist = ansi_nist;
     return AN2K_OK;
 }
 
@@ -118,8 +108,8 @@ EXPORT int GB_AN2011_GetType1RecordInfo(const RECORD *record, int *version, char
     take_text(record, 8, 0, 0, ori);
     take_text(record, 9, 0, 0, tcn);
     take_text(record, 10, 0, 0, tcr);
-    *nsr = item_text(record, 11, 0, 0) != NULL ? atof(item_text(record, 11, 0, 0)) : 0;
-    *ntr = item_text(record, 12, 0, 0) != NULL ? atof(item_text(record, 12, 0, 0)) : 0;
+    *nsr = item_float(record, 11);
+    *ntr = item_float(record, 12);
     take_text(record, 13, 0, 0, domain_name);
     take_text(record, 13, 0, 1, domain_version);
     read_date(record, 14, &gmt->year, 6);
@@ -161,24 +151,23 @@ EXPORT int GB_AN2011_GetType4RecordInfo(const RECORD *record, int *idc, int *imp
     return get_image(record, image, len);
 }
 
-/* The fields Type-14 and 15 share: LEN to FGP, the scanned scales, AMP, COM, DMM and the image. */
+/* A 2011 Type-14 or 15 record: the shared fields, the scanned scales, AMP and DMM. */
 static RECORD *image_record_2011(unsigned int type, int idc, int impression, const char *source, const DATE_2011 *date,
                                  int w, int h, int slc, int thps, int tvps, int compression, int bpx, int fgp, int shps,
                                  int svps, const void *amp, int amp_num, const char *comment, const char *dmm,
                                  const unsigned char *image, int len)
 {
+    char date_text[40], position[16];
     RECORD *record;
-    if (date == NULL || cga_name(compression) == NULL || len < 0 || (image == NULL && len > 0) || (record = new_record(type)) == NULL)
+    if (date == NULL)
         return NULL;
-    if (set_field(record, 1, "0") || set_field(record, 2, "%02d", idc) || set_field(record, 3, "%d", impression) ||
-        set_field(record, 4, "%s", text_or_empty(source)) ||
-        set_field(record, 5, "%04d%02d%02d", date->year, date->month, date->day) || set_field(record, 6, "%d", w) ||
-        set_field(record, 7, "%d", h) || set_field(record, 8, "%d", slc) || set_field(record, 9, "%d", thps) ||
-        set_field(record, 10, "%d", tvps) || set_field(record, 11, "%s", cga_name(compression)) ||
-        set_field(record, 12, "%d", bpx) || set_field(record, 13, "%d", fgp) ||
-        (shps > 0 && set_field(record, 16, "%d", shps)) || (svps > 0 && set_field(record, 17, "%d", svps)) ||
-        write_array(record, 18, amp, amp_num, AMP_2011_LAYOUT) || (comment != NULL && set_field(record, 20, "%s", comment)) ||
-        (dmm != NULL && set_field(record, 30, "%s", dmm)) || (image != NULL && set_image(record, image, len)))
+    snprintf(date_text, sizeof(date_text), "%04d%02d%02d", date->year, date->month, date->day);
+    snprintf(position, sizeof(position), "%d", fgp);
+    if ((record = new_image_record(type, idc, impression, source, date_text, w, h, slc, thps, tvps, cga_name(compression),
+                                   bpx, position, comment, image, len)) == NULL)
+        return NULL;
+    if ((shps > 0 && set_field(record, 16, "%d", shps)) || (svps > 0 && set_field(record, 17, "%d", svps)) ||
+        write_array(record, 18, amp, amp_num, AMP_2011_LAYOUT) || (dmm != NULL && set_field(record, 30, "%s", dmm)))
     {
         free_record(record);
         return NULL;

@@ -391,6 +391,28 @@ int next_idc(const ANSI_NIST *ansi_nist)
     return idc;
 }
 
+/* A Type-14 or 15 record holding the fields the legacy and 2011 calls share: LEN to FGP, COM and
+   the image. */
+RECORD *new_image_record(unsigned int type, int idc, int impression, const char *source, const char *date, int w, int h,
+                         int slc, int thps, int tvps, const char *compression, int bpx, const char *position,
+                         const char *comment, const unsigned char *image, int len)
+{
+    RECORD *record;
+    if (compression == NULL || position == NULL || len < 0 || (image == NULL && len > 0) || (record = new_record(type)) == NULL)
+        return NULL;
+    if (set_field(record, 1, "0") || set_field(record, 2, "%02d", idc) || set_field(record, 3, "%d", impression) ||
+        set_field(record, 4, "%s", text_or_empty(source)) || set_field(record, 5, "%s", date) ||
+        set_field(record, 6, "%d", w) || set_field(record, 7, "%d", h) || set_field(record, 8, "%d", slc) ||
+        set_field(record, 9, "%d", thps) || set_field(record, 10, "%d", tvps) || set_field(record, 11, "%s", compression) ||
+        set_field(record, 12, "%d", bpx) || set_field(record, 13, "%s", position) ||
+        (comment != NULL && set_field(record, 20, "%s", comment)) || (image != NULL && set_image(record, image, len)))
+    {
+        free_record(record);
+        return NULL;
+    }
+    return record;
+}
+
 /* ---------------------------------------------------------------- packed structs and fields */
 
 
@@ -804,38 +826,53 @@ EXPORT int rec_copy(RECORD *dst, const RECORD *src)
     return AN2K_OK;
 }
 
-EXPORT int Create_ANSI_NIST(ANSI_NIST **oansi_nist, int version, const char *tot, int priority, const char *dai,
-                            const char *ori, const char *tcn, const char *tcr, float nsr, float ntr, const char *domain)
+/* A transaction of one Type-1 record holding the fields the legacy and 2011 calls share. */
+int new_transaction(ANSI_NIST **oansi_nist, int version, const char *tot, const char *date, int priority, const char *dai,
+                    const char *ori, const char *tcn, const char *tcr, float nsr, float ntr)
 {
     ANSI_NIST *ansi_nist;
     RECORD *record;
-    char date[9];
-    int res;
     if (oansi_nist == NULL || !has_text(tot) || !has_text(dai) || !has_text(ori) || !has_text(tcn))
         return AN2K_BAD_PARAMETER;
-    if ((ansi_nist = calloc(1, sizeof(ANSI_NIST))) == NULL || (record = new_record(1)) == NULL)
+    ansi_nist = calloc(1, sizeof(ANSI_NIST));
+    record = new_record(1);
+    if (ansi_nist == NULL || record == NULL || insert_record(ansi_nist, record, 0) ||
+        set_field(record, 1, "0") || set_field(record, 2, "%04d", version) || set_field(record, 3, "1\x1f" "0") ||
+        set_field(record, 4, "%s", tot) || set_field(record, 5, "%s", date) ||
+        (priority > 0 && set_field(record, 6, "%d", priority)) || set_field(record, 7, "%s", dai) ||
+        set_field(record, 8, "%s", ori) || set_field(record, 9, "%s", tcn) ||
+        (has_text(tcr) && set_field(record, 10, "%s", tcr)) || set_field(record, 11, "%05.2f", nsr) ||
+        set_field(record, 12, "%05.2f", ntr))
     {
-        free(ansi_nist);
-        return AN2K_MEMORY;
-    }
-    today(date);
-    res = insert_record(ansi_nist, record, 0);
-    if (res == AN2K_OK)
-        res = set_field(record, 1, "0") || set_field(record, 2, "%04d", version) || set_field(record, 3, "1\x1f" "0") ||
-              set_field(record, 4, "%s", tot) || set_field(record, 5, "%s", date) ||
-              (priority > 0 && set_field(record, 6, "%d", priority)) || set_field(record, 7, "%s", dai) ||
-              set_field(record, 8, "%s", ori) || set_field(record, 9, "%s", tcn) ||
-              (has_text(tcr) && set_field(record, 10, "%s", tcr)) || set_field(record, 11, "%05.2f", nsr) ||
-              set_field(record, 12, "%05.2f", ntr) || (has_text(domain) && set_field(record, 13, "%s", domain));
-    if (res != AN2K_OK)
-    {
-        if (ansi_nist->num_records == 0)
+        if (ansi_nist == NULL || ansi_nist->num_records == 0)
             free_record(record);
         free_ansi_nist(ansi_nist);
         return AN2K_MEMORY;
     }
     ansi_nist->version = version;
     *oansi_nist = ansi_nist;
+    return AN2K_OK;
+}
+
+float item_float(const RECORD *record, unsigned int field_int)
+{
+    const char *text = item_text(record, field_int, 0, 0);
+    return text != NULL ? atof(text) : 0;
+}
+
+EXPORT int Create_ANSI_NIST(ANSI_NIST **oansi_nist, int version, const char *tot, int priority, const char *dai,
+                            const char *ori, const char *tcn, const char *tcr, float nsr, float ntr, const char *domain)
+{
+    char date[9];
+    int res;
+    today(date);
+    if ((res = new_transaction(oansi_nist, version, tot, date, priority, dai, ori, tcn, tcr, nsr, ntr)) != AN2K_OK)
+        return res;
+    if (has_text(domain) && set_field((*oansi_nist)->records[0], 13, "%s", domain))
+    {
+        free_ansi_nist(*oansi_nist);
+        return AN2K_MEMORY;
+    }
     return AN2K_OK;
 }
 
@@ -852,8 +889,8 @@ EXPORT int GetEFTSType1_Info(const RECORD *record, int *version, char *tot, int 
     *ori_len = take_text(record, 8, 0, 0, ori);
     *tcn_len = take_text(record, 9, 0, 0, tcn);
     *tcr_len = take_text(record, 10, 0, 0, tcr);
-    *nsr = item_text(record, 11, 0, 0) != NULL ? atof(item_text(record, 11, 0, 0)) : 0;
-    *ntr = item_text(record, 12, 0, 0) != NULL ? atof(item_text(record, 12, 0, 0)) : 0;
+    *nsr = item_float(record, 11);
+    *ntr = item_float(record, 12);
     *domain_len = take_text(record, 13, 0, 0, domain);
     return AN2K_OK;
 }

@@ -139,28 +139,15 @@ EXPORT int Get_EFTStype4_Info(const RECORD *record, unsigned char **image, int *
     return get_image(record, image, size);
 }
 
-/* The fields Type-14 and 15 share: LEN to BPX, the position, the comment and the image. */
+/* A legacy Type-14 or 15 record: IDC 0, captured today, its scale in pixels per centimetre. */
 static RECORD *image_record(unsigned int type, const unsigned char *image, int size, int w, int h, int depth,
                             double ppmm, const char *compression, int impression, const char *source,
                             const char *comment, const char *position)
 {
-    RECORD *record;
     char date[9];
-    if (compression == NULL || position == NULL || size < 0 || (image == NULL && size > 0) || (record = new_record(type)) == NULL)
-        return NULL;
     today(date);
-    if (set_field(record, 1, "0") || set_field(record, 2, "00") || set_field(record, 3, "%d", impression) ||
-        set_field(record, 4, "%s", text_or_empty(source)) || set_field(record, 5, "%s", date) ||
-        set_field(record, 6, "%d", w) || set_field(record, 7, "%d", h) || set_field(record, 8, "2") ||
-        set_field(record, 9, "%d", scale_value(2, ppmm)) || set_field(record, 10, "%d", scale_value(2, ppmm)) ||
-        set_field(record, 11, "%s", compression) || set_field(record, 12, "%d", depth) ||
-        set_field(record, 13, "%s", position) || (comment != NULL && set_field(record, 20, "%s", comment)) ||
-        set_image(record, image, size))
-    {
-        free_record(record);
-        return NULL;
-    }
-    return record;
+    return new_image_record(type, 0, impression, source, date, w, h, 2, scale_value(2, ppmm), scale_value(2, ppmm),
+                            compression, depth, position, comment, image, size);
 }
 
 static int image_info(const RECORD *record, unsigned char **image, int *size, int *w, int *h, int *depth, double *ppmm,
