@@ -214,6 +214,16 @@ namespace An2kNetWrapper.Tests
         }
 
         [Fact]
+        public void InsertOfRecordWithoutPointerIsRefused()
+        {
+            var transaction = TransactionTests.NewTransaction();
+            byte[] before = transaction.Buffer;
+
+            Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER, transaction.NW_insert_ANSI_NIST_record_ETFS(new NW_AN2K_Type2_RECORD(), 1));
+            Assert.Same(before, transaction.Buffer);
+        }
+
+        [Fact]
         public void RecordWithoutPointerHasNoInfo()
         {
             Assert.Null(new NW_AN2K_Type4_RECORD().Info);

@@ -113,6 +113,18 @@ namespace An2kNetWrapper.Tests
         }
 
         [Fact]
+        public void DateAndGmtParseRejectShortOrNonNumericText()
+        {
+            var date = new An2k2011_Date();
+            Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER, date.Parse("2026121"));
+            Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER, date.Parse("2026AB14"));
+            Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION, date.Parse(null));
+            Assert.Equal(OK, date.Parse("20261214"));
+            Assert.Equal(Json(new An2k2011_Date(2026, 12, 14)), Json(date));
+            Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER, new An2k2011_Gmt().Parse("20261214"));
+        }
+
+        [Fact]
         public void Type1CreateRefusesOlderVersionsAndOtherBytes()
         {
             var type1 = new An2k2011_Type1Record();

@@ -39,6 +39,7 @@ namespace An2kNetWrapper.Tests
         {
             var transaction = new NW_AN2K_ANSI_NIST(300, "CAR", 3, "DEST00001", "ORIG00001", null, null, 19.69f, 19.69f, null);
             Assert.Null(transaction.Buffer);
+            Assert.Equal("Create_ANSI_NIST returned: " + NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER, NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
 
             Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER, transaction.NW_Create_ANSI_NIST(300, "", 3, "D", "O", "T", null, 1, 1, null));
             Assert.Null(transaction.Buffer);
