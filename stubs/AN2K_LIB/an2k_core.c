@@ -610,11 +610,6 @@ void free_ansi_nist(ANSI_NIST *ansi_nist)
     free(ansi_nist);
 }
 
-static int record_length(const RECORD *record)
-{
-    return record->total_bytes;
-}
-
 /* Parses a whole transaction: the Type-1 record, then every record its CNT lists. */
 EXPORT int read_ANSI_NIST_buffer(const unsigned char *buffer, int len, ANSI_NIST **oansi_nist)
 {
@@ -630,7 +625,7 @@ EXPORT int read_ANSI_NIST_buffer(const unsigned char *buffer, int len, ANSI_NIST
         free_record(record);
     if (res == AN2K_OK && find_field(record, 3) == NULL)
         res = AN2K_BAD_PARAMETER;
-    pos = res == AN2K_OK ? record_length(record) : 0;
+    pos = res == AN2K_OK ? record->total_bytes : 0;
     for (int i = 1; res == AN2K_OK && i < find_field(ansi_nist->records[0], 3)->num_subfields; i++)
     {
         unsigned int type = item_int(ansi_nist->records[0], 3, i, 0, 0);
@@ -640,7 +635,7 @@ EXPORT int read_ANSI_NIST_buffer(const unsigned char *buffer, int len, ANSI_NIST
         if (res == AN2K_OK && (res = insert_record(ansi_nist, record, ansi_nist->num_records)) != AN2K_OK)
             free_record(record);
         if (res == AN2K_OK)
-            pos += record_length(record);
+            pos += record->total_bytes;
     }
     if (res != AN2K_OK)
     {
