@@ -203,11 +203,17 @@ static int write_aseg(RECORD *record, const ASEG_2011 *aseg, int num)
 {
     for (int i = 0; aseg != NULL && i < num; i++)
     {
-        char text[512];
-        int n = snprintf(text, sizeof(text), "%d%c%d", aseg[i].frc, US_CHAR, aseg[i].num_points);
-        for (int p = 0; p < aseg[i].num_points && n < (int)sizeof(text); p++)
-            n += snprintf(text + n, sizeof(text) - n, "%c%d%c%d", US_CHAR, aseg[i].points[p].horizontal, US_CHAR, aseg[i].points[p].vertical);
-        if (add_entry(record, 25, "%s", text))
+        /* Each point takes at most two separators and two ints of 11 characters. */
+        size_t size = 24 * (size_t)((aseg[i].num_points > 0 ? aseg[i].num_points : 0) + 1);
+        char *text = malloc(size);
+        if (text == NULL)
+            return AN2K_MEMORY;
+        int n = snprintf(text, size, "%d%c%d", aseg[i].frc, US_CHAR, aseg[i].num_points);
+        for (int p = 0; p < aseg[i].num_points; p++)
+            n += snprintf(text + n, size - n, "%c%d%c%d", US_CHAR, aseg[i].points[p].horizontal, US_CHAR, aseg[i].points[p].vertical);
+        int res = add_entry(record, 25, "%s", text);
+        free(text);
+        if (res)
             return AN2K_MEMORY;
     }
     return AN2K_OK;

@@ -220,7 +220,7 @@ int set_image(RECORD *record, const unsigned char *image, int len)
 int get_image(const RECORD *record, unsigned char **image, int *len)
 {
     FIELD *field = find_field(record, IMAGE_FIELD);
-    ITEM *item = field != NULL ? field->subfields[0]->items[0] : NULL;
+    ITEM *item = field != NULL && field->num_subfields > 0 && field->subfields[0]->num_items > 0 ? field->subfields[0]->items[0] : NULL;
     *len = item != NULL ? item->num_bytes : 0;
     if ((*image = malloc(*len + 1)) == NULL)
         return AN2K_MEMORY;
@@ -894,6 +894,9 @@ EXPORT int UpdateETFStype_1(RECORD *record, float nsr, float ntr)
 {
     if (record == NULL || record->type != 1)
         return AN2K_BAD_PARAMETER;
+    /* The record is the caller's copy: adding a field would land in the copy alone. */
+    if (find_field(record, 11) == NULL || find_field(record, 12) == NULL)
+        return AN2K_NOT_FOUND;
     if (set_field(record, 11, "%05.2f", nsr) || set_field(record, 12, "%05.2f", ntr))
         return AN2K_MEMORY;
     return AN2K_OK;

@@ -112,6 +112,20 @@ namespace An2kNetWrapper.Tests
         }
 
         [Fact]
+        public void ImageFieldWithNoItemGivesNoImage()
+        {
+            var type10 = new An2kEngineNw_TaggedRecord();
+            Assert.Equal(OK, type10.CreateEmpty(10, 1));
+            var image = new An2kEngineNw_FieldForTaggedRecord();
+            Assert.Equal(OK, image.CreateEmpty(10, 999));
+            Assert.Equal(OK, type10.InsertField(image));
+
+            byte[] buffer;
+            Assert.Equal(OK, type10.GetImage(out buffer));
+            Assert.Null(buffer);
+        }
+
+        [Fact]
         public void BinaryRecordIsWrittenWithItsHeaderAndImage()
         {
             var transaction = BuildTransaction();

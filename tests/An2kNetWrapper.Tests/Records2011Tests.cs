@@ -55,10 +55,15 @@ namespace An2kNetWrapper.Tests
 
         static An2k2011_Type14Record NewType14(byte[] image, params An2k2011_AmputatedBandagedCode[] amp)
         {
+            return NewType14(image, Aseg, amp);
+        }
+
+        static An2k2011_Type14Record NewType14(byte[] image, An2k2011_AlternateSegmentPosition[] aseg, An2k2011_AmputatedBandagedCode[] amp)
+        {
             var type14 = new An2k2011_Type14Record();
             type14.Create(1, An2k2011_Table7.FRIT_LS_OPT_CONTACT_PLAIN, "SRC-14", new An2k2011_Date(2026, 11, 30), 20, 10, 2, 197, 197,
                 An2k2011_Table15.CODE_UNCOMPRESSED, 8, An2k2011_Table8.PLAIN_RIGHT_SLAP_4, Ppd, Ppc, 197, 197, amp, "slap", Seg, Nqm, Sqm, Fqm,
-                Aseg, 1, true, An2k2011_Table5.DMM_ASSISTED, An2k2011_Table12.FAP_45, image);
+                aseg, 1, true, An2k2011_Table5.DMM_ASSISTED, An2k2011_Table12.FAP_45, image);
             return type14;
         }
 
@@ -178,6 +183,19 @@ namespace An2kNetWrapper.Tests
             Assert.Equal(Json(new An2k2011_Date(2026, 11, 30)), Json(date));
             Assert.Equal(Json(new object[] { Ppd, Ppc, Amp, Seg, Nqm, Sqm, Fqm, Aseg }), Json(new object[] { ppd, ppc, amp, seg, nqm, sqm, fqm, aseg }));
             Assert.Equal(Fingers, image);
+        }
+
+        [Fact]
+        public void Type14KeepsEveryPointOfALongAlternateSegment()
+        {
+            var points = Enumerable.Range(0, 60).Select(i => new An2k2011_PointOffset(1000 + i, 2000 + i)).ToArray();
+            var type1 = NewType1();
+            Assert.Equal(OK, type1.InsertRecord(NewType14(Fingers, new[] { new An2k2011_AlternateSegmentPosition(2, points) }, Amp), 1, false));
+
+            byte[] buffer = type1.WriteToBuffer();
+
+            string expected = "2" + RecordBytes.US + "60" + string.Concat(Enumerable.Range(0, 60).Select(i => RecordBytes.US + (1000 + i).ToString() + RecordBytes.US + (2000 + i)));
+            Assert.Equal(expected, RecordBytes.Fields(buffer, RecordBytes.Length(buffer))["14.025"]);
         }
 
         [Fact]

@@ -106,14 +106,31 @@ namespace An2kNetWrapper.Tests
             Assert.Equal(RecordBytes.Fields(transaction.Buffer).Count, records[0].num_fields);
         }
 
+        /// <summary>A Type-1 record written by hand with fields 1.001 to 1.009, then the given fields.</summary>
+        static NW_AN2K_ANSI_NIST HandWritten(string moreFields)
+        {
+            string body = "\x1D" + "1.002:0400\x1D" + "1.003:1\x1F" + "0\x1D" + "1.004:CRM\x1D" + "1.005:20260101\x1D" + "1.006:2\x1D" +
+                          "1.007:DAIHAND\x1D" + "1.008:ORIHAND\x1D" + "1.009:TCNHAND" + moreFields + "\x1C";
+            int len = "1.001:".Length + body.Length;
+            len += (len + 3).ToString().Length;
+            return new NW_AN2K_ANSI_NIST(Encoding.ASCII.GetBytes("1.001:" + len + body));
+        }
+
+        [Fact]
+        public void UpdateOfAType1WithoutResolutionFieldsFails()
+        {
+            var transaction = HandWritten("");
+            byte[] before = transaction.Buffer;
+
+            Assert.Equal(NW_AN2K_ERRORS.NW_AN2K_DLL_FIELD_NOT_FOUND, transaction.NW_UpdateETFStype_1(19.69f, 19.69f));
+            Assert.Equal("NW_UpdateETFStype_1, Low Level: Unable to update Type-1 record", NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
+            Assert.Equal(before, transaction.Buffer);
+        }
+
         [Fact]
         public void InfoReadsAType1RecordWrittenByHand()
         {
-            string body = "\x1D" + "1.002:0400\x1D" + "1.003:1\x1F" + "0\x1D" + "1.004:CRM\x1D" + "1.005:20260101\x1D" + "1.006:2\x1D" +
-                          "1.007:DAIHAND\x1D" + "1.008:ORIHAND\x1D" + "1.009:TCNHAND\x1D" + "1.011:19.69\x1D" + "1.012:00.00\x1C";
-            int len = "1.001:".Length + body.Length;
-            len += (len + 3).ToString().Length;
-            var transaction = new NW_AN2K_ANSI_NIST(Encoding.ASCII.GetBytes("1.001:" + len + body));
+            var transaction = HandWritten("\x1D" + "1.011:19.69\x1D" + "1.012:00.00");
 
             NW_AN2K_ANSI_NIST_StoredInfo info = transaction.Info;
             Assert.Equal(400, info.Version);
