@@ -194,7 +194,7 @@ namespace An2kNetWrapper.Tests
 
             byte[] buffer = type1.WriteToBuffer();
 
-            string expected = "2" + RecordBytes.US + "60" + string.Concat(Enumerable.Range(0, 60).Select(i => RecordBytes.US + (1000 + i).ToString() + RecordBytes.US + (2000 + i)));
+            string expected = "2" + RecordBytes.US + "60" + string.Concat(points.Select(p => RecordBytes.US + p.HorizontalPointOffset.ToString() + RecordBytes.US + p.VerticalPointOffset));
             Assert.Equal(expected, RecordBytes.Fields(buffer, RecordBytes.Length(buffer))["14.025"]);
         }
 
