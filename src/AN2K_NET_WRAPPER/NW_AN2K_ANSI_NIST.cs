@@ -167,13 +167,15 @@ namespace AN2K_NET_WRAPPER
                     //Converts the handle into a pointer to recover the AN2KStruct
                     counter = 7;
                     // AN2K_structPtr is overwritten with the address the read stored in the slot.
-                    // From here on it names the parsed structure, not the block marshaled above.
+                    // From here on it names the parsed structure, so the block marshaled above is
+                    // freed first.
+                    Marshal.FreeHGlobal(AN2K_structPtr);
                     AN2K_structPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pAN2K_structPtr, typeof(IntPtr));
                     if (AN2K_structPtr == (IntPtr)0)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level: Unable to read buffer";
-                        //Free the Buffer Memory
-                        Marshal.FreeHGlobal(BufferPtr);
+                        //Free the Structure Ptr
+                        Marshal.FreeHGlobal(pAN2K_structPtr);
                         return null;
                     }
 
@@ -467,6 +469,7 @@ namespace AN2K_NET_WRAPPER
 
 
                 //Converts the handle into a pointer to recover the AN2KStruct
+                Marshal.FreeHGlobal(AN2K_structPtr);
                 AN2K_structPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pAN2K_structPtr, typeof(IntPtr));
                 // The slot is released as soon as the structure address is taken from it, so the
                 // later exits free only the structure.
@@ -541,7 +544,7 @@ namespace AN2K_NET_WRAPPER
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_UpdateETFStype_1, Low Level: Unable to write buffer";
-                    Marshal.FreeHGlobal(BufferPtr);
+                    Marshal.FreeHGlobal(AppBufferPtr);
                     return res;
                 }
                 else
@@ -550,6 +553,7 @@ namespace AN2K_NET_WRAPPER
                     // fresh managed array. The native buffer came from write_ANSI_NIST_2_buffer,
                     // so it goes back through free_ANSI_NIST_buffer, not FreeHGlobal.
                     BufferPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(AppBufferPtr, typeof(IntPtr));
+                    Marshal.FreeHGlobal(AppBufferPtr);
                     this.BinaryBuffer = new Byte[retLength];
 
                     Marshal.Copy(BufferPtr, this.BinaryBuffer, 0, retLength);
@@ -632,6 +636,7 @@ namespace AN2K_NET_WRAPPER
                     //Free Memory of the Structure
                     IntPtr AN2K_StructPtr = Marshal.ReadIntPtr(pAN2K_structPtr);
                     An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2K_StructPtr);
+                    Marshal.FreeHGlobal(pAN2K_structPtr);
                     return ret;
                 }
                 catch (Exception exception)
@@ -723,6 +728,7 @@ namespace AN2K_NET_WRAPPER
                 IntPtr FreeIt = Marshal.ReadIntPtr(ptrRet);
                 Count = 14;
                 An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(FreeIt);
+                Marshal.FreeHGlobal(ptrRet);
 
                 Count = 15;
                 // On a write failure BinaryBuffer keeps its earlier value, which is null when this
@@ -732,10 +738,12 @@ namespace AN2K_NET_WRAPPER
                 
                 Count = 16;
                 appBufferPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ptrAppBufferPtr, typeof(IntPtr));
+                Marshal.FreeHGlobal(ptrAppBufferPtr);
                 Count = 17;
                 this.BinaryBuffer = new Byte[retLength];
                 Count = 18;
                 Marshal.Copy(appBufferPtr, this.BinaryBuffer, 0, retLength);
+                An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(appBufferPtr);
                 Count = 19;
             }
             catch (Exception exception)
@@ -1094,24 +1102,20 @@ namespace AN2K_NET_WRAPPER
                 res = An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.write_ANSI_NIST_2_buffer(ppBuffer, out retLength, ref pANSI_NIST); 
                 
                 //Frees the structures
-                for (int i = 0; i < Position; i++)
-                {
-                    IntPtr FreeRecord = Marshal.ReadIntPtr(pANSI_NIST.records, i * IntPtr.Size);
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_record(FreeRecord);
-                }
-                for (int i = Position + 1; i < (pANSI_NIST.num_records - 1); i++)
-                {
-                    IntPtr FreeRecord = Marshal.ReadIntPtr(pANSI_NIST.records, i * IntPtr.Size);
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_record(FreeRecord);
-                }
+                An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(ptrAnsiNist);
+                Marshal.FreeHGlobal(ppAnsiNist);
 
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
+                {
+                    Marshal.FreeHGlobal(ppBuffer);
                     return res;
+                }
 
                 // The native buffer address is read from ppBuffer and retLength bytes are copied
                 // into a new managed array. The buffer is then released with
                 // free_ANSI_NIST_buffer.
                 appBuffer = Marshal.ReadIntPtr(ppBuffer);
+                Marshal.FreeHGlobal(ppBuffer);
                 this.BinaryBuffer = new Byte[retLength];
                 Marshal.Copy(appBuffer, this.BinaryBuffer, 0, retLength);
                 An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(appBuffer);
@@ -1205,13 +1209,14 @@ namespace AN2K_NET_WRAPPER
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_delete_ANSI_NIST_record, Low Level: Unable to write buffer";
-                    Marshal.FreeHGlobal(appBuffer);
+                    Marshal.FreeHGlobal(ppBuffer);
                     return res;
                 }
 
                 // The address is read back from the slot and retLength bytes are copied. The
                 // native buffer is then released with free_ANSI_NIST_buffer.
                 appBuffer = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ppBuffer, typeof(IntPtr));
+                Marshal.FreeHGlobal(ppBuffer);
                 this.BinaryBuffer = new Byte[retLength];
                 Marshal.Copy(appBuffer, this.BinaryBuffer, 0, retLength);
                 An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(appBuffer);
