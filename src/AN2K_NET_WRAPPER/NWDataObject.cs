@@ -43,12 +43,17 @@ namespace AN2K_NET_WRAPPER
                         if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                         {
                             NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Get_EFTStype2_Info returned: " + res;
+                            Marshal.FreeHGlobal(MakP);
+                            Marshal.FreeHGlobal(ModlP);
+                            Marshal.FreeHGlobal(SerP);
+                            Marshal.FreeHGlobal(AmpP);
                             return null;
                         }
                         // This reads back the list address that the native call stored in the
                         // slot. It reads the slot, not the AmpPtr local, which still holds zero
                         // from before the call.
                         AmpPtr = (IntPtr)An2k_Utils.MarshalToStruct(AmpP, typeof(IntPtr));
+                        Marshal.FreeHGlobal(AmpP);
                         AN2K_FingerAmpList amp_list;
                         List<NW_AN2K_FING_AMP> amp_list2;
                         if (AmpPtr != IntPtr.Zero)
@@ -57,7 +62,6 @@ namespace AN2K_NET_WRAPPER
                             amp_list2 = An2k_Utils.CreateNETListFromAmpList(amp_list);
                             //free c++ list
                             An2kdll_NetWrapper.free_ANSI_NIST_amp_list(AmpPtr);
-                            Marshal.FreeHGlobal(AmpP);
                         }
                         else
                         {
@@ -141,17 +145,20 @@ namespace AN2K_NET_WRAPPER
                 if (amps.num_fingers > 0)
                 {
                     An2k_Utils.FreeAllocatedMemForList(amps.fingers, amps.num_fingers);
+                    Marshal.FreeHGlobal(amp_list_Ptr);
                 }
 
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Error in low level CreateETFStype_2 function";
+                    Marshal.FreeHGlobal(recPtr);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION;
                 }
 
                 // RecPtr is only set after success, so a failed create leaves the previous RecPtr
                 // unchanged.
                 this.RecPtr = (IntPtr)An2k_Utils.MarshalToStruct(recPtr, typeof(IntPtr));
+                Marshal.FreeHGlobal(recPtr);
                 // A zero address here means the native call reported success but wrote no record.
                 if (this.RecPtr == IntPtr.Zero)
                 {
@@ -215,6 +222,7 @@ namespace AN2K_NET_WRAPPER
                 if (amp_list2.num_fingers > 0)
                 {
                     An2k_Utils.FreeAllocatedMemForList(amp_list2.fingers, amp_list2.num_fingers);
+                    Marshal.FreeHGlobal(amp_list_Ptr);
                 }
 
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)

@@ -132,6 +132,7 @@ namespace AN2K_NET_WRAPPER
                         {
                             // When the native side supplied no amputation list, the caller still
                             // receives a non-null, empty list.
+                            Marshal.FreeHGlobal(finger_amp_pointer);
                             AN2K_FingerAmpList empty_list = new AN2K_FingerAmpList();
                             empty_list.num_fingers = 0;
                             Anp_List = new List<NW_AN2K_FING_AMP>();
@@ -150,6 +151,7 @@ namespace AN2K_NET_WRAPPER
                         }
                         else
                         {
+                            Marshal.FreeHGlobal(segFourMinPointer);
                             AN2K_FourFingBound empty_list = new AN2K_FourFingBound();
                             empty_list.num_fingers = 0;
                             NFP_List = new List<NW_AN2K_FING_SEGMENT>();
@@ -167,6 +169,7 @@ namespace AN2K_NET_WRAPPER
                         }
                         else
                         {
+                            Marshal.FreeHGlobal(qualityFourMinPointer);
                             AN2K_FourFingerQuality empty_list = new AN2K_FourFingerQuality();
                             empty_list.num_fingers = 0;
                             NFQ_List = new List<NW_AN2K_FING_QUALITY>();
@@ -188,6 +191,7 @@ namespace AN2K_NET_WRAPPER
                         }
                         else
                         {
+                            Marshal.FreeHGlobal(segmentationQualityPointer);
                             AN2K_AlternateQualityList empty_alt_list = new AN2K_AlternateQualityList();
                             empty_alt_list.num_fingers = 0;
                             AQ_List = new List<NW_AN2K_ALT_QUAL>();
@@ -206,6 +210,7 @@ namespace AN2K_NET_WRAPPER
                         }
                         else
                         {
+                            Marshal.FreeHGlobal(alternateQualityMetricPointer);
                             AN2K_AlternateQualityList empty_alt_list = new AN2K_AlternateQualityList();
                             empty_alt_list.num_fingers = 0;
                             AltQ_List = new List<NW_AN2K_ALT_QUAL>();
@@ -609,16 +614,23 @@ namespace AN2K_NET_WRAPPER
                     An2k_Utils.FreeAllocatedMemForList(segmentation_quality_list_object.fingers, segmentation_quality_list_object.num_fingers);
                 if (alternate_quality_list_object.num_fingers > 0)
                     An2k_Utils.FreeAllocatedMemForList(alternate_quality_list_object.fingers, alternate_quality_list_object.num_fingers);
+                Marshal.FreeHGlobal(fing_amp_list);
+                Marshal.FreeHGlobal(seg_four_min_ext_list);
+                Marshal.FreeHGlobal(NFIQ_fingers_list);
+                Marshal.FreeHGlobal(segmentation_quality_pointer_list);
+                Marshal.FreeHGlobal(alternate_quality_pointer_list);
                 // A native failure is reported as the general exception code, not the library's
                 // own code.
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Error in low level image2ETFStype_14 function";
+                    Marshal.FreeHGlobal(recPtr);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION;
                 }
                 // RecPtr changes only after a successful native call. It takes the record address
                 // the native side wrote into the slot.
                 RecPtr = Marshal.ReadIntPtr(recPtr);
+                Marshal.FreeHGlobal(recPtr);
                 
 
                 // A success code with a null record address is still treated as a failure.
@@ -860,6 +872,11 @@ namespace AN2K_NET_WRAPPER
                     An2k_Utils.FreeAllocatedMemForList(segmentation_quality_list_object.fingers, segmentation_quality_list_object.num_fingers);
                 if (alternate_quality_list_object.num_fingers > 0)
                     An2k_Utils.FreeAllocatedMemForList(alternate_quality_list_object.fingers, alternate_quality_list_object.num_fingers);
+                Marshal.FreeHGlobal(fing_amp_list);
+                Marshal.FreeHGlobal(seg_four_min_ext_list);
+                Marshal.FreeHGlobal(NFIQ_fingers_list);
+                Marshal.FreeHGlobal(segmentation_quality_pointer_list);
+                Marshal.FreeHGlobal(alternate_quality_pointer_list);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Error in low level UpdateETFStype_14 function";

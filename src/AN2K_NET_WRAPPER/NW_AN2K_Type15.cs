@@ -77,13 +77,17 @@ namespace AN2K_NET_WRAPPER
 
                         int i = NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
 
-                        // When this returns an error, the property returns at once without freeing
-                        // ip_ptr, imp, sp, comm, ppos or pq_ptr_ptr.
                         if ((i = An2kdll_NetWrapper.Get_EFTStype15_Info(ref rec, ip_ptr,
                             out size, out w, out h, out pixel_depth, out res_ppmm, imp, 
                             out imp_int, sp, comm, ppos, pq_ptr_ptr)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                         {
                             NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Get_EFTStype14_Info returned: " + i.ToString();
+                            Marshal.FreeHGlobal(ip_ptr);
+                            Marshal.FreeHGlobal(imp);
+                            Marshal.FreeHGlobal(sp);
+                            Marshal.FreeHGlobal(comm);
+                            Marshal.FreeHGlobal(ppos);
+                            Marshal.FreeHGlobal(pq_ptr_ptr);
                             return null;
                         }
 
@@ -91,6 +95,7 @@ namespace AN2K_NET_WRAPPER
                         // A zero here means there is no quality list, and the field gets an empty
                         // list rather than null.
                         pq_ptr = (IntPtr)An2k_Utils.MarshalToStruct(pq_ptr_ptr, typeof(IntPtr));
+                        Marshal.FreeHGlobal(pq_ptr_ptr);
                         AN2K_PalmQualityList an2k_palm_qual_list;
                         List<NW_AN2K_PALM_QUAL> palm_quality_list;
 
@@ -101,9 +106,6 @@ namespace AN2K_NET_WRAPPER
                             // The managed list is built before the native list is freed, because
                             // CreateNETListFromPalmQualList reads from the native memory.
                             An2kdll_NetWrapper.free_ANSI_NIST_palm_qual_list(pq_ptr);
-                            // pq_ptr_ptr is freed only on this branch. When pq_ptr is zero the
-                            // cell stays allocated.
-                            Marshal.FreeHGlobal(pq_ptr_ptr);
                         }
                         else
                         {
@@ -279,12 +281,13 @@ namespace AN2K_NET_WRAPPER
                 // The unmanaged image copy and the per-algorithm memory are released whatever the
                 // native result. The native side is expected to have copied what it keeps.
                 if (!ip.Equals(IntPtr.Zero)) { Marshal.FreeHGlobal(ip); }
-                if (pql.AlgorhythmsNumber > 0) { An2k_Utils.FreeAllocatedMemForList(pql.Algorhythms, pql.AlgorhythmsNumber); }
+                if (pql.AlgorhythmsNumber > 0) { An2k_Utils.FreeAllocatedMemForList(pql.Algorhythms, pql.AlgorhythmsNumber); Marshal.FreeHGlobal(pql_ptr); }
 
 
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Error in low level image2ETFStype_15 function";
+                    Marshal.FreeHGlobal(irp);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION;
                 }
 
@@ -292,6 +295,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Конвертируем irp в RecPtr
                 RecPtr = (IntPtr)An2k_Utils.MarshalToStruct(irp, typeof(IntPtr));
+                Marshal.FreeHGlobal(irp);
 
                 //проверка валидности RecPtr
                 if (RecPtr == IntPtr.Zero)
@@ -383,7 +387,7 @@ namespace AN2K_NET_WRAPPER
                 ret = An2kdll_NetWrapper.UpdateETFStype_15(ref rec, ip, ImageSize, w, h, Resolution_ppmm, pql_ptr);
 
                 if (!ip.Equals(IntPtr.Zero)) { Marshal.FreeHGlobal(ip); }
-                if(pql.AlgorhythmsNumber > 0) { An2k_Utils.FreeAllocatedMemForList(pql.Algorhythms, pql.AlgorhythmsNumber); }
+                if(pql.AlgorhythmsNumber > 0) { An2k_Utils.FreeAllocatedMemForList(pql.Algorhythms, pql.AlgorhythmsNumber); Marshal.FreeHGlobal(pql_ptr); }
 
 
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)

@@ -62,12 +62,12 @@ namespace AN2K_NET_WRAPPER
 
                         int i = NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
 
-                        // When this returns an error, ip_ptr and imp are not freed before
-                        // returning.
                         if ((i = An2kdll_NetWrapper.Get_EFTStype4_Info(ref rec, ip_ptr,
                             out size, out imp_int, fl, out res, out w, out h, imp)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                         {
                             NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Get_EFTStype4_Info returned: " + i.ToString();
+                            Marshal.FreeHGlobal(ip_ptr);
+                            Marshal.FreeHGlobal(imp);
                             return null;
                         }
 
@@ -197,6 +197,7 @@ namespace AN2K_NET_WRAPPER
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Error in low level image2ETFStype_4 function";
+                    Marshal.FreeHGlobal(irp);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION;
                 }
 
@@ -204,6 +205,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Конвертируем irp в RecPtr
                 RecPtr = (IntPtr)An2k_Utils.MarshalToStruct(irp, typeof(IntPtr));
+                Marshal.FreeHGlobal(irp);
 
                 //проверка валидности RecPtr
                 if (RecPtr == IntPtr.Zero)

@@ -361,7 +361,7 @@ namespace An2k_Net_Wrapper_Utilities
         /// <summary>
         /// Frees each element block whose address sits in the first NumElem entries of the array.
         /// NumElem must equal the count used when the list was built. The array block ListToFree
-        /// itself is not freed here.
+        /// is freed last.
         /// </summary>
         public static void FreeAllocatedMemForList(IntPtr ListToFree, int NumElem)
         {
@@ -376,6 +376,7 @@ namespace An2k_Net_Wrapper_Utilities
                 Marshal.FreeHGlobal(ptr2);
                 Marshal.FreeHGlobal(ptr);
             }
+            Marshal.FreeHGlobal(ListToFree);
         }
 
     }
