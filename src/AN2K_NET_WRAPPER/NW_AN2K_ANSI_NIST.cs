@@ -334,6 +334,12 @@ namespace AN2K_NET_WRAPPER
                     if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level GetEFTSType1_Info. Code error was: " + res;
+                        Marshal.FreeHGlobal(versionPtr);
+                        Marshal.FreeHGlobal(pDsAgPtr);
+                        Marshal.FreeHGlobal(pOrigAgPtr);
+                        Marshal.FreeHGlobal(pTxContPtr);
+                        Marshal.FreeHGlobal(pTxContRefPtr);
+                        Marshal.FreeHGlobal(pDomPtr);
                         return null;
                     }
 
