@@ -70,6 +70,7 @@ namespace An2k_2011_NetWrapper
                     An2k2011_PointOffsetStruct pp = Points[i].ToCStruct();
                     IntPtr ptO = An2k_Utils.MarshalToPointer(pp);
                     Marshal.Copy(ptO, bt, Marshal.SizeOf(typeof(An2k2011_PointOffsetStruct)) * i, Marshal.SizeOf(typeof(An2k2011_PointOffsetStruct)));
+                    Marshal.FreeHGlobal(ptO);
                 }
                 // This unmanaged block belongs to the caller. When the struct is produced through
                 // FromNetArrayToCArray, FreeMemoryForAspArrayStruct releases it.
@@ -136,6 +137,7 @@ namespace An2k_2011_NetWrapper
                 IntPtr ptStruct = An2k_Utils.MarshalToPointer(pStruct);
                 if (ptStruct == IntPtr.Zero) return IntPtr.Zero;
                 Marshal.Copy(ptStruct, ToOut, Marshal.SizeOf(pStruct) * i, Marshal.SizeOf(pStruct));
+                Marshal.FreeHGlobal(ptStruct);
             }
             IntPtr ppcP = Marshal.AllocHGlobal(ToOut.Length);
             if (ppcP == IntPtr.Zero) return IntPtr.Zero;

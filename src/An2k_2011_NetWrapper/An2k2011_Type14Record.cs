@@ -252,12 +252,16 @@ namespace An2k_2011_NetWrapper
                     // converted.
                     An2k2011_AlternateSegmentPosition.FreeMemoryForAspArrayStruct(asegPtr, Aseg.Length);
                 }
+                // The native side keeps its own copies of the image and the descriptors.
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(imagePtr);
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ppdPtr);
 
                 //9 Confirm Result, Update the Buffer, and Check the Buffer.
                 if (result != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     // On a native error the fields are reset and the native code is returned
                     // unchanged to the caller.
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(buffPtr);
                     Init();
                     return result;
                 }
@@ -527,8 +531,10 @@ namespace An2k_2011_NetWrapper
                     Init();
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_MEMORY;
                 }
-                // Copy the Buffer to a Net Managed One.
-                System.Runtime.InteropServices.Marshal.Copy(imagePtr, ImageBuffer, 0, imageLen);
+                // Copy the Buffer to a Net Managed One. A record without image data may give no
+                // image pointer.
+                if (imagePtr != IntPtr.Zero)
+                    System.Runtime.InteropServices.Marshal.Copy(imagePtr, ImageBuffer, 0, imageLen);
 
                 // Convert SourceAgncyPtr to Net String, Free ANSI and Free HGlobal
                 sourceAgencyPtr = (IntPtr)An2k_Utils.MarshalToStruct(sAgencyPtr, typeof(IntPtr));
@@ -599,26 +605,33 @@ namespace An2k_2011_NetWrapper
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceImagePtr);
 
                 //FREE ARRAYS
+                ppcPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourcePpcPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(ppcPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourcePpcPtr);
 
+                ampPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourceAmpPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(ampPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceAmpPtr);
 
+                segPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourceSegPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(segPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceSegPtr);
 
+                nqmPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourceNqmPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(nqmPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceNqmPtr);
 
+                sqmPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourceSqmPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(sqmPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceSqmPtr);
 
+                fqmPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourceFqmPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(fqmPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceFqmPtr);
 
                 // Alternate segments are freed with their own native routine and their element
                 // count, not with the generic free used for the other arrays.
+                asegPtr = (IntPtr)An2k_Utils.MarshalToStruct(sourceAsegPtr, typeof(IntPtr));
                 An2k2011_NetWrapper.GB_AN2011_FreeAsegArray(asegPtr, asegArrayLen);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceAsegPtr);
                 

@@ -112,6 +112,7 @@ namespace An2k_2011_NetWrapper
                 // a bad parameter before any unmanaged copy is made.
                 if (ImageBuffer == null)
                 {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
                     Init();
                     return AN2K_NET_WRAPPER.NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER;
                 }
@@ -175,10 +176,10 @@ namespace An2k_2011_NetWrapper
                 // Free unused memory
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(ImagePtr);
 
-                // A native error leaves buffer untouched and resets every field. The ptr slot is
-                // not freed on this path.
+                // A native error leaves buffer untouched and resets every field.
                 if (ret != AN2K_NET_WRAPPER.NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
                     Init();
                     return ret;
                 }
@@ -379,9 +380,15 @@ namespace An2k_2011_NetWrapper
             imageBufferHandlerPtr,  // pointer handled by C++ method
             out imageBufferLength);
 
-                // On failure the slots allocated above are neither read nor freed.
+                // On failure the slots allocated above are freed without being read.
                 if (ret != AN2K_NET_WRAPPER.NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ampCStructArrayPtr);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(pqmCStructArrayPtr);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(imageBufferHandlerPtr);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(sourceAgencyHandlerPtr);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(commentHandlerPtr);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(pdmModeHandlerPtr);
                     Init();
                     return ret;
                 }
@@ -447,10 +454,11 @@ namespace An2k_2011_NetWrapper
                 // Free unused memory
                 An2k_2011_Net_Wrapper_Utilities.An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(imageBufferHandler);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(imageBufferHandlerPtr);
-                // These pass the local IntPtr values, which are still zero. The addresses the
-                // library wrote live in the slots, which are freed just below.
+                // The addresses the library wrote are read from the slots before each is freed.
+                ampCStructArray = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ampCStructArrayPtr, typeof(IntPtr));
                 An2k_2011_Net_Wrapper_Utilities.An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(ampCStructArray);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(ampCStructArrayPtr);
+                pqmCStructArray = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pqmCStructArrayPtr, typeof(IntPtr));
                 An2k_2011_Net_Wrapper_Utilities.An2k2011_NetWrapper.GB_AN_ENGINE_FreeGenericMem(pqmCStructArray);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(pqmCStructArrayPtr);
             }

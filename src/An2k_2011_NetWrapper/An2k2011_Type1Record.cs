@@ -111,10 +111,11 @@ namespace An2k_2011_NetWrapper
                                                                                                                           // buffer does have an underlying C++ counterpart, hence bufferPtr can't be 0
                 if (bufferPtr == IntPtr.Zero) return NW_AN2K_ERRORS.NW_AN2K_DLL_MEMORY;
 
-                // Dat is converted here, inside the try. Any exception on this line or the next
-                // ends in the catch below and returns NW_AN2K_DLL_EXCEPTION.
+                // Dat is converted here, inside the try. Any exception on this line ends in the
+                // catch below and returns NW_AN2K_DLL_EXCEPTION. A null Gmt is passed as a zero
+                // struct, which writes no GMT field.
                 An2k2011_DateStruct dateStruct = Dat.ToCStruct();
-                An2k2011_GmtStruct gmtStruct = Gmt.ToCStruct();
+                An2k2011_GmtStruct gmtStruct = (Gmt == null) ? new An2k2011_GmtStruct() : Gmt.ToCStruct();
                 // The native side receives the profile array together with its length. A null Aps
                 // is passed as a count of 0.
                 int sizeofAps = (Aps == null) ? 0 : Aps.Length;
@@ -122,13 +123,14 @@ namespace An2k_2011_NetWrapper
                                                                             ref dateStruct, Pry, DestAgency, OrigAgency, TransContrNum, TransContrRef, NativeScanRes, NominalTxRes,
                                                                             DomainName, DomainVersion, ref gmtStruct, CharEncIndex, CharEncName, CharEncVersion,
                                                                             An2k2011_ApplicationProfile.FromNetArrayToCArray(Aps), sizeofAps, DestAgName, OrigAgName);
-                if (r != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR) return r;                                                   // old buffer is not freed before writing to it!
+                if (r != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR) { Marshal.FreeHGlobal(bufferPtr); return r; }                // old buffer is not freed before writing to it!
 
                 // The managed fields are set only past this point, so a failed native call leaves
                 // the previous field values in place. They then match whatever struct buffer still
                 // refers to.
                 buffer = (IntPtr)An2k_Utils.MarshalToStruct(bufferPtr, typeof(IntPtr));                                   // since we've succeded in writing Type1 record in the same buffer,
                                                                                                                           // all record fields will be just overwritten
+                Marshal.FreeHGlobal(bufferPtr);
 
                 typeOfTransaction = Tot;
                 dateOfTransaction = Dat;
@@ -212,6 +214,7 @@ namespace An2k_2011_NetWrapper
             if (r1 == null || r1.recordType != (uint)An2kRecordType.an2kRecType1)                       // every struct must have a Type1 record
             {
                 An2k_Engine_NetWrapper.GB_AN_ENGINE_Free(buffer, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+                Init();
                 return NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER;
             }
 
@@ -398,11 +401,12 @@ namespace An2k_2011_NetWrapper
             // converted even when r reports a failure. In that case the list is thrown away by
             // Init() below. apsCount comes from the same native call.
             aps = An2k2011_ApplicationProfile.FromCArrayToNetArray(_appsPtr, apsCount);
+            _apps = (IntPtr)An2k_Utils.MarshalToStruct(_appsPtr, typeof(IntPtr));
             if (aps != null)
             {
                 Marshal.FreeHGlobal(_apps);
-                Marshal.FreeHGlobal(_appsPtr);
             }
+            Marshal.FreeHGlobal(_appsPtr);
 
             // The out arguments above write version, priority, the resolutions and charEncodeIndex
             // straight into this object's fields, and the string fields were already filled.
@@ -658,11 +662,12 @@ namespace An2k_2011_NetWrapper
                 else OrigAgName = null;
 
                 Aps = An2k2011_ApplicationProfile.FromCArrayToNetArray(_appsPtr, apsCount);
+                _apps = (IntPtr)An2k_Utils.MarshalToStruct(_appsPtr, typeof(IntPtr));
                 if (Aps != null)
                 {
                     Marshal.FreeHGlobal(_apps);
-                    Marshal.FreeHGlobal(_appsPtr);
                 }
+                Marshal.FreeHGlobal(_appsPtr);
 
                 // On failure the string and profile out arguments keep whatever was converted
                 // above, while Dat and Gmt stay null. The cached fields are not touched, because

@@ -78,6 +78,7 @@ namespace An2k_2011_NetWrapper
                 result = An2k2011_NetWrapper.GB_AN2011_GetType4RecordInfo(buffer, out Idc, out ImpressionType, out Fgp, out ImageScanResolution, out HorizontalNumberOfPixels, out VerticalNumberOfPixels, out CompressionAlgorithm, imagePtrHolder, out imageLength);
                 if (result != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(imagePtrHolder);
                     return result;
                 }
 

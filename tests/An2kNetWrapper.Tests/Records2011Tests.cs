@@ -130,6 +130,19 @@ namespace An2kNetWrapper.Tests
         }
 
         [Fact]
+        public void Type1CreateLeavesOutTheOptionalFieldsGivenAsNull()
+        {
+            var type1 = new An2k2011_Type1Record();
+            Assert.Equal(OK, type1.Create("CAR", new An2k2011_Date(2026, 12, 14), 2, "DEST00001", "ORIG00001", "TCN-2011", null,
+                19.69f, 19.69f, null, null, null, -1, null, null, null, null, null));
+
+            var fields = RecordBytes.Fields(type1.WriteToBuffer());
+            Assert.Equal("TCN-2011", fields["1.009"]);
+            Assert.DoesNotContain("1.014", fields.Keys);
+            Assert.DoesNotContain("1.016", fields.Keys);
+        }
+
+        [Fact]
         public void Type1CreateRefusesOlderVersionsAndOtherBytes()
         {
             var type1 = new An2k2011_Type1Record();
