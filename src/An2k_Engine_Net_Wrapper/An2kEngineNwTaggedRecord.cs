@@ -42,6 +42,7 @@ namespace An2k_Engine_Net_Wrapper
                 int res = An2k_Engine_NetWrapper.GB_AN_ENGINE_GetValuesFromSubfieldForTaggedRecords(buffer, pValuesPtr, out numOfValuesToGet);
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(pValuesPtr);
                     pValuesToGet = null;
                     return res;
                 }
@@ -112,6 +113,7 @@ namespace An2k_Engine_Net_Wrapper
                 int ret = An2k_Engine_NetWrapper.GB_AN_ENGINE_CreateSubFieldFromValuesForTaggedRecords(bufferPtr, values, values.Length);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(bufferPtr);
                     return ret;
                 }
 
@@ -185,6 +187,7 @@ namespace An2k_Engine_Net_Wrapper
                 int res = An2k_Engine_NetWrapper.GB_AN_ENGINE_GetValuesFromFieldForTaggedRecords(buffer, pValuesPtr, out numOfValuesToGet);
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(pValuesPtr);
                     pValuesToGet = null;
                     return res;
                 }
@@ -252,6 +255,7 @@ namespace An2k_Engine_Net_Wrapper
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(bufferImg);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(bufferPtr);
                     recordType = 0;
                     fieldId = 0;
                     return ret;
@@ -285,6 +289,7 @@ namespace An2k_Engine_Net_Wrapper
                 int ret = An2k_Engine_NetWrapper.GB_AN_ENGINE_CreateFieldFromValuesForTaggedRecords(bufferPtr, (int)type, (int)id, values, values.Length);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(bufferPtr);
                     recordType = 0;
                     fieldId = 0;
                     return ret;
@@ -313,6 +318,7 @@ namespace An2k_Engine_Net_Wrapper
                 int ret = An2k_Engine_NetWrapper.GB_AN_ENGINE_CreateEmptyFieldForTaggedRecords(bufferPtr, (int)type, (int)id);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(bufferPtr);
                     recordType = 0;
                     fieldId = 0;
                     return ret;
@@ -477,6 +483,7 @@ namespace An2k_Engine_Net_Wrapper
                 }
                 else
                 {
+                    Marshal.FreeHGlobal(pImagePtr);
                     imageBuffer = null;
                 }
 
@@ -502,6 +509,7 @@ namespace An2k_Engine_Net_Wrapper
                 int ret = An2k_Engine_NetWrapper.GB_AN_ENGINE_CreateEmptyTaggedRecord(bufferPtr, (int)type, idc);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(bufferPtr);
                     recordType = 0;
                     recordIdc = -1;
                     return ret;
@@ -549,6 +557,7 @@ namespace An2k_Engine_Net_Wrapper
                 // Any non-zero status, including a field that is not found, returns null.
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
+                    Marshal.FreeHGlobal(fieldPtr);
                     return null;
                 }
                 field.SetBuffer((IntPtr)An2k_Utils.MarshalToStruct(fieldPtr, typeof(IntPtr)));

@@ -289,6 +289,7 @@ namespace An2k_Engine_Net_Wrapper
                 int ret = An2kdll_NetWrapper.write_ANSI_NIST_2_buffer(bufferOutOut, out bufferSize, ref ansiNistStruct);
                 if (ret != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {                   
+                    Marshal.FreeHGlobal(bufferOutOut);
                     return null;
                 }
 
