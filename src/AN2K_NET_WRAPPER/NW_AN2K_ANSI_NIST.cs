@@ -111,7 +111,7 @@ namespace AN2K_NET_WRAPPER
                     counter = 1;
                     //Allocates the memory to the buffer being passed to the AN2K DLL
                     IntPtr BufferPtr = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                    if (BufferPtr == (IntPtr)0)
+                    if (BufferPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         return null;
@@ -123,7 +123,7 @@ namespace AN2K_NET_WRAPPER
                     //Creates a pointer to the input structure
                     counter = 2;
                     IntPtr AN2K_structPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(AN2K_struct);
-                    if (AN2K_structPtr == (IntPtr)0)
+                    if (AN2K_structPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Free the Buffer Memory
@@ -132,7 +132,7 @@ namespace AN2K_NET_WRAPPER
                     }
                     IntPtr pAN2K_structPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(AN2K_structPtr);
                     counter = 3;
-                    if (pAN2K_structPtr == (IntPtr)0)
+                    if (pAN2K_structPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Free the Buffer Memory
@@ -171,7 +171,7 @@ namespace AN2K_NET_WRAPPER
                     // freed first.
                     Marshal.FreeHGlobal(AN2K_structPtr);
                     AN2K_structPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pAN2K_structPtr, typeof(IntPtr));
-                    if (AN2K_structPtr == (IntPtr)0)
+                    if (AN2K_structPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level: Unable to read buffer";
                         //Free the Structure Ptr
@@ -239,7 +239,7 @@ namespace AN2K_NET_WRAPPER
                     // TransactionType. GetStringFromIntPtr reads it back with the same length of
                     // 12, so the two numbers must change together.
                     IntPtr versionPtr = Marshal.AllocHGlobal(12);
-                    if (versionPtr == (IntPtr)0)
+                    if (versionPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Deallocates the memory belonging to the lower and upper levels
@@ -254,7 +254,7 @@ namespace AN2K_NET_WRAPPER
                     // GetEFTSType1_Info stores the address of a native text buffer there and its
                     // length in the matching out parameter.
                     IntPtr pDsAgPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(dsAgPtr);
-                    if (pDsAgPtr == (IntPtr)0)
+                    if (pDsAgPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Deallocates the memory belonging to the lower and upper levels
@@ -264,7 +264,7 @@ namespace AN2K_NET_WRAPPER
                     }
                     counter = 17;
                     IntPtr pOrigAgPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(origAgPtr);
-                    if (pOrigAgPtr == (IntPtr)0)
+                    if (pOrigAgPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Deallocates the memory belonging to the lower and upper levels
@@ -274,7 +274,7 @@ namespace AN2K_NET_WRAPPER
                     }
                     counter = 18;
                     IntPtr pTxContPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(txContPtr);
-                    if (pTxContPtr == (IntPtr)0)
+                    if (pTxContPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Deallocates the memory belonging to the lower and upper levels
@@ -284,7 +284,7 @@ namespace AN2K_NET_WRAPPER
                     }
                     counter = 19;
                     IntPtr pTxContRefPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(txContRefPtr);
-                    if (pTxContRefPtr == (IntPtr)0)
+                    if (pTxContRefPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Deallocates the memory belonging to the lower and upper levels
@@ -294,7 +294,7 @@ namespace AN2K_NET_WRAPPER
                     }
                     counter = 20;
                     IntPtr pDomPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(domPtr);
-                    if (pDomPtr == (IntPtr)0)
+                    if (pDomPtr == IntPtr.Zero)
                     {
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Cannot allocate memory";
                         //Deallocates the memory belonging to the lower and upper levels
@@ -355,7 +355,7 @@ namespace AN2K_NET_WRAPPER
                     // there is no text buffer to release.
                     dsAgPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pDsAgPtr, typeof(IntPtr));
                     Marshal.FreeHGlobal(pDsAgPtr);
-                    if ((dsAgPtr != (IntPtr)0) && (da_length > 0))
+                    if ((dsAgPtr != IntPtr.Zero) && (da_length > 0))
                     {
                         ReturnStruct.DestinationAgency = An2k_Net_Wrapper_Utilities.An2k_Utils.GetStringFromIntPtr(dsAgPtr, da_length);
                         An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(dsAgPtr);
@@ -365,7 +365,7 @@ namespace AN2K_NET_WRAPPER
                     
                     origAgPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pOrigAgPtr, typeof(IntPtr));
                     Marshal.FreeHGlobal(pOrigAgPtr);
-                    if ((origAgPtr != (IntPtr)0) && (oa_length > 0))
+                    if ((origAgPtr != IntPtr.Zero) && (oa_length > 0))
                     {
                         ReturnStruct.OriginatingAgency = An2k_Net_Wrapper_Utilities.An2k_Utils.GetStringFromIntPtr(origAgPtr, oa_length);
                         An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(origAgPtr);
@@ -375,7 +375,7 @@ namespace AN2K_NET_WRAPPER
                     
                     txContPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pTxContPtr, typeof(IntPtr));
                     Marshal.FreeHGlobal(pTxContPtr);
-                    if ((txContPtr != (IntPtr)0) && (tc_length > 0))
+                    if ((txContPtr != IntPtr.Zero) && (tc_length > 0))
                     {
                         ReturnStruct.TransactionControl = An2k_Net_Wrapper_Utilities.An2k_Utils.GetStringFromIntPtr(txContPtr, tc_length);
                         An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(txContPtr);
@@ -385,7 +385,7 @@ namespace AN2K_NET_WRAPPER
                     
                     txContRefPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pTxContRefPtr, typeof(IntPtr));
                     Marshal.FreeHGlobal(pTxContRefPtr);
-                    if ((txContRefPtr != (IntPtr)0) && (tcr_length > 0))
+                    if ((txContRefPtr != IntPtr.Zero) && (tcr_length > 0))
                     {
                         ReturnStruct.TransactionControlReference = An2k_Net_Wrapper_Utilities.An2k_Utils.GetStringFromIntPtr(txContRefPtr, tcr_length);
                         An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(txContRefPtr);
@@ -398,7 +398,7 @@ namespace AN2K_NET_WRAPPER
 
                     domPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pDomPtr, typeof(IntPtr));
                     Marshal.FreeHGlobal(pDomPtr);
-                    if ((domPtr != (IntPtr)0) && (dom_length > 0))
+                    if ((domPtr != IntPtr.Zero) && (dom_length > 0))
                     {
                         ReturnStruct.Domain = An2k_Net_Wrapper_Utilities.An2k_Utils.GetStringFromIntPtr(domPtr, dom_length);
                         An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_buffer(domPtr);
@@ -439,7 +439,7 @@ namespace AN2K_NET_WRAPPER
             try
             {
                 IntPtr BufferPtr = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                if (BufferPtr == (IntPtr)0)
+                if (BufferPtr == IntPtr.Zero)
                 {
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_MEMORY;
                 }
@@ -447,13 +447,13 @@ namespace AN2K_NET_WRAPPER
 
                 //Creates the memory handle for the input structure
                 IntPtr AN2K_structPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(pAN2K_structure);
-                if (AN2K_structPtr == (IntPtr)0)
+                if (AN2K_structPtr == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(BufferPtr);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_MEMORY;
                 }
                 IntPtr pAN2K_structPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(AN2K_structPtr);
-                if (pAN2K_structPtr == (IntPtr)0)
+                if (pAN2K_structPtr == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(BufferPtr);
                     Marshal.FreeHGlobal(AN2K_structPtr);
@@ -481,7 +481,7 @@ namespace AN2K_NET_WRAPPER
                 // later exits free only the structure.
                 Marshal.FreeHGlobal(pAN2K_structPtr);
 
-                if (AN2K_structPtr == (IntPtr)0)
+                if (AN2K_structPtr == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level: Unable to read buffer";
 
@@ -590,7 +590,7 @@ namespace AN2K_NET_WRAPPER
                     An2k_Net_Wrapper_Utilities.AN2K_Struct pAN2K_structure = new An2k_Net_Wrapper_Utilities.AN2K_Struct();
 
                     IntPtr BufferPtr = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                    if (BufferPtr == (IntPtr)0)
+                    if (BufferPtr == IntPtr.Zero)
                     {
                         return NW_AN2K_ERRORS.NW_AN2K_DLL_MEMORY;
                     }
@@ -601,7 +601,7 @@ namespace AN2K_NET_WRAPPER
                     // The slot starts as null and receives the structure address from
                     // read_ANSI_NIST_buffer.
                     IntPtr pAN2K_structPtr = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(AN2K_structPtr);
-                    if (pAN2K_structPtr == (IntPtr)0)
+                    if (pAN2K_structPtr == IntPtr.Zero)
                     {
                         Marshal.FreeHGlobal(BufferPtr);
                         Marshal.FreeHGlobal(AN2K_structPtr);
@@ -623,7 +623,7 @@ namespace AN2K_NET_WRAPPER
 
                     //Converts the handle into a pointer to recover the AN2KStruct
                     AN2K_structPtr = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(pAN2K_structPtr, typeof(IntPtr));
-                    if (AN2K_structPtr == (IntPtr)0)
+                    if (AN2K_structPtr == IntPtr.Zero)
                     {
                         Marshal.FreeHGlobal(pAN2K_structPtr);
                         NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level: Unable to read buffer";
@@ -708,7 +708,7 @@ namespace AN2K_NET_WRAPPER
                 Count = 6;
                 ret = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ptrRet, typeof(IntPtr));
                 Count = 7;
-                if (ret == (IntPtr)0)
+                if (ret == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_Create_ANSI_NIST: a null ptr was returned by low level Create_ANSI_NIST() function";
                     this.BinaryBuffer = null;
@@ -778,7 +778,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Allocates memory for the AN2K structure
                 IntPtr ppAnsiNist = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(ptrRet);
-                if (ppAnsiNist == (IntPtr)0)
+                if (ppAnsiNist == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record: cannot allocate ppAnsiNist";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -786,7 +786,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Converts the buffer into a structure read 
                 IntPtr ptrToBuffer = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                if (ptrToBuffer == (IntPtr)0)
+                if (ptrToBuffer == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(ppAnsiNist);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record: cannot allocate ptrToBuffer";
@@ -809,7 +809,7 @@ namespace AN2K_NET_WRAPPER
                 // The slot is freed as soon as the structure address is read, so the later exits
                 // free only the structure.
                 Marshal.FreeHGlobal(ppAnsiNist);
-                if (ptrRet == (IntPtr)0)
+                if (ptrRet == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record: pAnsiNist null ptr";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -821,7 +821,7 @@ namespace AN2K_NET_WRAPPER
                 //Allocates memory for the list of records
                 IntPtr VarpList = System.IntPtr.Zero;
                 IntPtr ppList = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(VarpList);
-                if (ppList == (IntPtr)0)
+                if (ppList == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record: cannot allocate ppList";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -841,7 +841,7 @@ namespace AN2K_NET_WRAPPER
                 
                 //Updates the pointer
                 VarpList = (IntPtr)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ppList, typeof(IntPtr));
-                if (VarpList == (IntPtr)0)
+                if (VarpList == IntPtr.Zero)
                 {
                     //In case of error free memory
                     IntPtr freeAnsiNist_ptr3 = ptrRet;
@@ -853,7 +853,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Reads the list of records in the memory pointer
                 An2k_Net_Wrapper_Utilities.AN2K_RecordList pList = (An2k_Net_Wrapper_Utilities.AN2K_RecordList)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(VarpList, typeof(An2k_Net_Wrapper_Utilities.AN2K_RecordList));
-                if ((pList.records == (IntPtr)0) || (pList.num_records == 0))
+                if ((pList.records == IntPtr.Zero) || (pList.num_records == 0))
                 {
                     //In case of error free memory
                     IntPtr freeAnsiNist_ptr3 = ptrRet;
@@ -920,7 +920,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Allocates memory for the AN2K structure
                 IntPtr ppAnsiNist = Marshal.AllocHGlobal(IntPtr.Size);
-                if (ppAnsiNist == (IntPtr)0)
+                if (ppAnsiNist == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_GetRecordsList: cannot allocate ppAnsiNist";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -928,7 +928,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Converts the buffer into a structure read 
                 IntPtr ptrToBuffer = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                if (ptrToBuffer == (IntPtr)0)
+                if (ptrToBuffer == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(ppAnsiNist);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_GetRecordsList: cannot allocate ptrToBuffer";
@@ -948,7 +948,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Converts the AN2K Structure
                 ptrRet = Marshal.ReadIntPtr(ppAnsiNist);
-                if (ptrRet == (IntPtr)0)
+                if (ptrRet == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(ppAnsiNist);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_GetRecordsList: pAnsiNist null ptr";
@@ -1021,7 +1021,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Allocates memory for the AN2K structure
                 IntPtr ppAnsiNist = Marshal.AllocHGlobal(IntPtr.Size);
-                if (ppAnsiNist == (IntPtr)0)
+                if (ppAnsiNist == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_insert_ANSI_NIST_record_ETFS: cannot allocate ppAnsiNist";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -1032,7 +1032,7 @@ namespace AN2K_NET_WRAPPER
                 Count = 1;
                 //Converts the buffer into a structure read 
                 IntPtr ptrToBuffer = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                if (ptrToBuffer == (IntPtr)0)
+                if (ptrToBuffer == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(ppAnsiNist);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_insert_ANSI_NIST_record_ETFS: cannot allocate ptrToBuffer";
@@ -1058,7 +1058,7 @@ namespace AN2K_NET_WRAPPER
                 //Converts the AN2K Structure to something usefull
                 Count = 9;
                 IntPtr ptrAnsiNist = Marshal.ReadIntPtr(ppAnsiNist);
-                if (ptrAnsiNist == (IntPtr)0)
+                if (ptrAnsiNist == IntPtr.Zero)
                 {
                     Count = 10;
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_insert_ANSI_NIST_record_ETFS: pAnsiNist null ptr";
@@ -1092,7 +1092,7 @@ namespace AN2K_NET_WRAPPER
                 //Writes the buffer
                 IntPtr appBuffer = new IntPtr();
                 IntPtr ppBuffer = Marshal.AllocHGlobal(IntPtr.Size);
-                if (ppBuffer == (IntPtr)0)
+                if (ppBuffer == IntPtr.Zero)
                 {
                     Count = 13;
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_insert_ANSI_NIST_record_ETFS: pAppBuffer null ptr";
@@ -1153,7 +1153,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Allocates memory for the AN2K structure
                 IntPtr ppAnsiNist = An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToPointer(ptrRet);
-                if (ppAnsiNist == (IntPtr)0)
+                if (ppAnsiNist == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_delete_ANSI_NIST_record: cannot allocate ppAnsiNist";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -1161,7 +1161,7 @@ namespace AN2K_NET_WRAPPER
 
                 //Converts the buffer into a structure read 
                 IntPtr ptrToBuffer = Marshal.AllocHGlobal(this.BinaryBuffer.Length);
-                if (ptrToBuffer == (IntPtr)0)
+                if (ptrToBuffer == IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(ppAnsiNist);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_delete_ANSI_NIST_record: cannot allocate ptrToBuffer";
@@ -1184,7 +1184,7 @@ namespace AN2K_NET_WRAPPER
                 // The slot is freed as soon as the structure address is read, so the later exits
                 // free only the structure.
                 Marshal.FreeHGlobal(ppAnsiNist);
-                if (ptrRet == (IntPtr)0)
+                if (ptrRet == IntPtr.Zero)
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_delete_ANSI_NIST_record: pAnsiNist null ptr";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
