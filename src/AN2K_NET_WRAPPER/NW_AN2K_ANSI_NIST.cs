@@ -496,8 +496,7 @@ namespace AN2K_NET_WRAPPER
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level: Record1 missing or not in the correct position";
 
                     //Deallocates the memory belonging to the lower and upper levels
-                    IntPtr AN2KStruct_Ptr = AN2K_structPtr;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2KStruct_Ptr);
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2K_structPtr);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION;
                 }
 
@@ -515,8 +514,7 @@ namespace AN2K_NET_WRAPPER
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_AN2K_ANSI_NIST_StoredInfo, Low Level: Record1 type not correct";
                     //Deallocates the memory belonging to the lower and upper levels
-                    IntPtr AN2KStruct_Ptr = AN2K_structPtr;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2KStruct_Ptr);
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2K_structPtr);
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION;
                 }
 
@@ -526,8 +524,7 @@ namespace AN2K_NET_WRAPPER
                 {
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_UpdateETFStype_1, Low Level: Unable to update Type-1 record";
                     //Deallocates the memory belonging to the lower and upper levels
-                    IntPtr AN2KStruct_Ptr = AN2K_structPtr;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2KStruct_Ptr);
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2K_structPtr);
                     return res;
                 }
 
@@ -542,10 +539,9 @@ namespace AN2K_NET_WRAPPER
                 res = An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.write_ANSI_NIST_2_buffer(AppBufferPtr, out retLength, ref pAN2K_structure);
 
                 //Deallocates the memory belonging to the lower and upper levels
-                IntPtr App1BufferPtr = AN2K_structPtr;
                 // The structure is freed before the write result is checked, so both outcomes
                 // release it.
-                An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(App1BufferPtr); 
+                An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(AN2K_structPtr); 
 
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
@@ -832,8 +828,7 @@ namespace AN2K_NET_WRAPPER
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     //In case of error free memory
-                    IntPtr freeAnsiNist_ptr3 = ptrRet;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(freeAnsiNist_ptr3);
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(ptrRet);
                     Marshal.FreeHGlobal(ppList);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record, Low level: search_ANSI_NIST_record() returned " + res;
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -844,8 +839,7 @@ namespace AN2K_NET_WRAPPER
                 if (VarpList == IntPtr.Zero)
                 {
                     //In case of error free memory
-                    IntPtr freeAnsiNist_ptr3 = ptrRet;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(freeAnsiNist_ptr3); 
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(ptrRet); 
                     Marshal.FreeHGlobal(ppList);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record: pList null ptr";
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
@@ -856,8 +850,7 @@ namespace AN2K_NET_WRAPPER
                 if ((pList.records == IntPtr.Zero) || (pList.num_records == 0))
                 {
                     //In case of error free memory
-                    IntPtr freeAnsiNist_ptr3 = ptrRet;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(freeAnsiNist_ptr3); 
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(ptrRet); 
                     An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_record_list(VarpList);
                     Marshal.FreeHGlobal(ppList);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_search_ANSI_NIST_record: pList null ptr";
@@ -892,8 +885,7 @@ namespace AN2K_NET_WRAPPER
                 }
 
                 //Frees the memory for the pointers
-                IntPtr freeAnsiNist_ptr2 = ptrRet;
-                An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(freeAnsiNist_ptr2);
+                An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(ptrRet);
                 An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST_record_list(VarpList);
                 Marshal.FreeHGlobal(ppList);
                 return ret;
@@ -1015,9 +1007,6 @@ namespace AN2K_NET_WRAPPER
                 {
                     return NW_AN2K_ERRORS.NW_AN2K_DLL_BAD_PARAMETER;
                 }
-
-                //Defines input pointers
-                IntPtr ptrRet = System.IntPtr.Zero;
 
                 //Allocates memory for the AN2K structure
                 IntPtr ppAnsiNist = Marshal.AllocHGlobal(IntPtr.Size);
@@ -1195,8 +1184,7 @@ namespace AN2K_NET_WRAPPER
                 if (res != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
                     //In case of error free memory
-                    IntPtr freeAnsiNist_ptr3 = ptrRet;
-                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(freeAnsiNist_ptr3);
+                    An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.free_ANSI_NIST(ptrRet);
                     NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "NW_delete_ANSI_NIST_record, Low level: delete_ANSI_NIST_record() returned " + res;
                     throw new Exception(NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING);
                 }
