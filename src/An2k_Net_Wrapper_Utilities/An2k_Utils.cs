@@ -92,9 +92,7 @@ namespace An2k_Net_Wrapper_Utilities
                         exit = true;
                     else
                     {
-                        long asd = src.ToInt64();
-                        asd++;
-                        src = new IntPtr(asd);                    
+                        src = new IntPtr(src.ToInt64() + 1);
                         strSize++;
                     }
                 }
