@@ -138,8 +138,8 @@ namespace AN2K_NET_WRAPPER
     /// </summary>
     public class NW_AN2K_TYPE_4_RESOLUTION_PARAMETERS
     {
-        public static int NW_ETFS_TYPE4_MAX_RES_VAL = (int)1;
-        public static int NW_ETFS_TYPE4_MIN_RES_VAL = (int)0;
+        public static int NW_ETFS_TYPE4_MAX_RES_VAL = 1;
+        public static int NW_ETFS_TYPE4_MIN_RES_VAL = 0;
     }
 
     public class NW_AN2K_AN2007_RECORDS
