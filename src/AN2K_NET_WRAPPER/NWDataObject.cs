@@ -67,8 +67,6 @@ namespace AN2K_NET_WRAPPER
                         {
                             // When there are no amputations, the result gets an empty list rather
                             // than null.
-                            amp_list = new AN2K_FingerAmpList();
-                            amp_list.num_fingers = 0;
                             amp_list2 = new List<NW_AN2K_FING_AMP>();
                         }
 

@@ -133,8 +133,6 @@ namespace AN2K_NET_WRAPPER
                             // When the native side supplied no amputation list, the caller still
                             // receives a non-null, empty list.
                             Marshal.FreeHGlobal(finger_amp_pointer);
-                            AN2K_FingerAmpList empty_list = new AN2K_FingerAmpList();
-                            empty_list.num_fingers = 0;
                             Anp_List = new List<NW_AN2K_FING_AMP>();
                         }
                         List<NW_AN2K_FING_SEGMENT> NFP_List;
@@ -152,8 +150,6 @@ namespace AN2K_NET_WRAPPER
                         else
                         {
                             Marshal.FreeHGlobal(segFourMinPointer);
-                            AN2K_FourFingBound empty_list = new AN2K_FourFingBound();
-                            empty_list.num_fingers = 0;
                             NFP_List = new List<NW_AN2K_FING_SEGMENT>();
                         }
                         List<NW_AN2K_FING_QUALITY> NFQ_List;
@@ -170,8 +166,6 @@ namespace AN2K_NET_WRAPPER
                         else
                         {
                             Marshal.FreeHGlobal(qualityFourMinPointer);
-                            AN2K_FourFingerQuality empty_list = new AN2K_FourFingerQuality();
-                            empty_list.num_fingers = 0;
                             NFQ_List = new List<NW_AN2K_FING_QUALITY>();
                         }
                         List<NW_AN2K_ALT_QUAL> AQ_List;
@@ -192,8 +186,6 @@ namespace AN2K_NET_WRAPPER
                         else
                         {
                             Marshal.FreeHGlobal(segmentationQualityPointer);
-                            AN2K_AlternateQualityList empty_alt_list = new AN2K_AlternateQualityList();
-                            empty_alt_list.num_fingers = 0;
                             AQ_List = new List<NW_AN2K_ALT_QUAL>();
                         }
                         List<NW_AN2K_ALT_QUAL> AltQ_List;
@@ -211,8 +203,6 @@ namespace AN2K_NET_WRAPPER
                         else
                         {
                             Marshal.FreeHGlobal(alternateQualityMetricPointer);
-                            AN2K_AlternateQualityList empty_alt_list = new AN2K_AlternateQualityList();
-                            empty_alt_list.num_fingers = 0;
                             AltQ_List = new List<NW_AN2K_ALT_QUAL>();
                         }
 

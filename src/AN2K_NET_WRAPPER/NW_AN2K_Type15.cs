@@ -109,8 +109,6 @@ namespace AN2K_NET_WRAPPER
                         }
                         else
                         {
-                            an2k_palm_qual_list = new AN2K_PalmQualityList();
-                            an2k_palm_qual_list.AlgorhythmsNumber = 0;
                             palm_quality_list = new List<NW_AN2K_PALM_QUAL>();
                         }
 
