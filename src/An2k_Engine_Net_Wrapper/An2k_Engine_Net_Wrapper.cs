@@ -63,7 +63,7 @@ namespace An2k_Engine_Net_Wrapper
                 IntPtr bufferIntPtr;
                 IntPtr bufferStructIntPtr;
                 bool ok_ptr;
-                int res, ret;
+                int res;
 
                 //check fgp array size
                 ok_ptr = (fgp.Length >= 6) ? true : false;
@@ -160,8 +160,7 @@ namespace An2k_Engine_Net_Wrapper
 
                 Array.Copy(imageBuffer, recordImageBuffer, imageBuffer.Length);
 
-                ret = NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
-                return ret;
+                return NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
 
 
             }
@@ -192,7 +191,6 @@ namespace An2k_Engine_Net_Wrapper
         {
             try
             {
-                IntPtr tmpBufferIntPtr;
                 int ret;
 
                 //alloc memor for out parameter
@@ -205,8 +203,7 @@ namespace An2k_Engine_Net_Wrapper
                 // native error code is returned.
                 if (ret == NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                 {
-                    tmpBufferIntPtr = (IntPtr)An2k_Utils.MarshalToStruct(bufferIntPtr, typeof(IntPtr));
-                    buffer = tmpBufferIntPtr;
+                    buffer = (IntPtr)An2k_Utils.MarshalToStruct(bufferIntPtr, typeof(IntPtr));
                 }
 
                 // The out slot is freed on both the success and the failure path.
