@@ -104,13 +104,13 @@ namespace An2k_2011_NetWrapper
                 return null;
             }
 
-            IntPtr PArrayElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
+            IntPtr pFirstElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
 
             for (int pos = 0; pos < ppcStructArrayNum; pos++)
             {
                 // Elements are spaced by the marshalled struct size. Element n starts at n times
                 // that size past the first, computed in long arithmetic.
-                pArrayElem[pos] = new IntPtr(PArrayElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_AmputatedBandagedCodeStruct)));
+                pArrayElem[pos] = new IntPtr(pFirstElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_AmputatedBandagedCodeStruct)));
             }
 
             An2k2011_AmputatedBandagedCode[] PPC;

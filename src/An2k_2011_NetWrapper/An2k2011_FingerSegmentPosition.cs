@@ -82,13 +82,13 @@ namespace An2k_2011_NetWrapper
                 return null;
             }
 
-            IntPtr PArrayElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
+            IntPtr pFirstElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
 
             for (int pos = 0; pos < ppcStructArrayNum; pos++)
             {
                 // The offset is the index times the marshalled struct size, e.g. 3 elements of 20
                 // bytes begin at +0, +20 and +40.
-                pArrayElem[pos] = new IntPtr(PArrayElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_FingerSegmentPositionStruct)));
+                pArrayElem[pos] = new IntPtr(pFirstElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_FingerSegmentPositionStruct)));
             }
 
             An2k2011_FingerSegmentPosition[] PPC;

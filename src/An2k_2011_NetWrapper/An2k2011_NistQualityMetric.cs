@@ -72,13 +72,13 @@ namespace An2k_2011_NetWrapper
                 return null;
             }
 
-            IntPtr PArrayElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
+            IntPtr pFirstElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
 
             for (int pos = 0; pos < ppcStructArrayNum; pos++)
             {
                 // Offsets use long arithmetic, so index times struct size cannot overflow int
                 // before being added to the base.
-                pArrayElem[pos] = new IntPtr(PArrayElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_NistQualityMetricStruct)));
+                pArrayElem[pos] = new IntPtr(pFirstElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_NistQualityMetricStruct)));
             }
 
             An2k2011_NistQualityMetric[] PPC;
@@ -174,13 +174,13 @@ namespace An2k_2011_NetWrapper
                 return null;
             }
 
-            IntPtr PArrayElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
+            IntPtr pFirstElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
 
             for (int pos = 0; pos < ppcStructArrayNum; pos++)
             {
                 // Element n is read at base + n times the marshalled size of this wider struct, so
                 // the stride differs from the plain quality metric.
-                pArrayElem[pos] = new IntPtr(PArrayElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_FingerOrSegmentQualityMetricStruct)));
+                pArrayElem[pos] = new IntPtr(pFirstElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_FingerOrSegmentQualityMetricStruct)));
             }
 
             An2k2011_FingerOrSegmentQualityMetric[] PPC;

@@ -143,14 +143,14 @@ namespace An2k_2011_NetWrapper
                 return null;
             }
                        
-            IntPtr PArrayElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
+            IntPtr pFirstElem = (IntPtr)An2k_Utils.MarshalToStruct(ppcStructArray, typeof(IntPtr));
             
             for (int pos = 0; pos < ppcStructArrayNum; pos++)
             {
                 // Each element's address is the base address plus its index times the struct size.
                 // For example, if the struct were 24 bytes, element 2 would start at base + 48.
                 // The long arithmetic keeps large offsets from overflowing int.
-                pArrayElem[pos] = new IntPtr(PArrayElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_PrintPositionCoordinatesStruct)));
+                pArrayElem[pos] = new IntPtr(pFirstElem.ToInt64() + pos * (long)Marshal.SizeOf(typeof(An2k2011_PrintPositionCoordinatesStruct)));
             }
 
             An2k2011_PrintPositionCoordinates[] PPC;
