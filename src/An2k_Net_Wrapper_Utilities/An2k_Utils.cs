@@ -80,7 +80,7 @@ namespace An2k_Net_Wrapper_Utilities
             {
                 // The scan walks a separate pointer so that Source still marks the start for the
                 // copy below.
-                IntPtr src = new IntPtr(Source.ToInt64());
+                IntPtr src = Source;
                 byte[] nExist = new byte[1];
                 bool exit = false;
                 strSize = 0;
