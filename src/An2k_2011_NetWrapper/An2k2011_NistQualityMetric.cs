@@ -14,10 +14,10 @@ namespace An2k_2011_NetWrapper
         public int Quality;
 
         public An2k2011_NistQualityMetric() { }
-        public An2k2011_NistQualityMetric(int frp, int abc)
+        public An2k2011_NistQualityMetric(int frp, int q)
         {
             FrictionRidgePosition = frp;
-            Quality = abc;
+            Quality = q;
         }
 
         /// <summary>
@@ -115,10 +115,10 @@ namespace An2k_2011_NetWrapper
         public int AlgorithmProductId;
 
         public An2k2011_FingerOrSegmentQualityMetric() { }
-        public An2k2011_FingerOrSegmentQualityMetric(int frp, int abc, int avi, int api)
+        public An2k2011_FingerOrSegmentQualityMetric(int frp, int q, int avi, int api)
         {
             FrictionRidgePosition = frp;
-            Quality = abc;
+            Quality = q;
             AlgorithmVendorId = avi;
             AlgorithmProductId = api;
         }
