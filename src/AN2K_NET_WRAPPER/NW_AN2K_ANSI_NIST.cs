@@ -713,7 +713,7 @@ namespace AN2K_NET_WRAPPER
                 }
 
                 Count = 8;
-                An2k_Net_Wrapper_Utilities.AN2K_Struct AN2K_index = (An2k_Net_Wrapper_Utilities.AN2K_Struct)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ret, typeof(An2k_Net_Wrapper_Utilities.AN2K_Struct));
+                An2k_Net_Wrapper_Utilities.AN2K_Struct AN2K_struct = (An2k_Net_Wrapper_Utilities.AN2K_Struct)An2k_Net_Wrapper_Utilities.An2k_Utils.MarshalToStruct(ret, typeof(An2k_Net_Wrapper_Utilities.AN2K_Struct));
 
                 Count = 10;
                 IntPtr appBufferPtr = new IntPtr();
@@ -722,7 +722,7 @@ namespace AN2K_NET_WRAPPER
 
                 Count = 12;
                 int retLength;
-                res = An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.write_ANSI_NIST_2_buffer(ptrAppBufferPtr, out retLength, ref AN2K_index);
+                res = An2k_Net_Wrapper_Utilities.An2kdll_NetWrapper.write_ANSI_NIST_2_buffer(ptrAppBufferPtr, out retLength, ref AN2K_struct);
 
                 Count = 13;
                 // The slot still holds the address already in ret. The structure is released
