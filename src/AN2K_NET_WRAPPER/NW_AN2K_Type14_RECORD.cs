@@ -109,7 +109,7 @@ namespace AN2K_NET_WRAPPER
                                 i = 6;
                         }
 
-                        List<NW_AN2K_FING_AMP> Anp_List;
+                        List<NW_AN2K_FING_AMP> Amp_List;
                         // This reads back the pointer the native call stored in the slot; the slot
                         // itself is not the list.
                         finger_amp_blocks = (IntPtr)An2k_Utils.MarshalToStruct(finger_amp_pointer, (typeof(IntPtr)));
@@ -121,7 +121,7 @@ namespace AN2K_NET_WRAPPER
                             // The native list is converted into managed objects before it is
                             // released, because the managed list must not refer to native memory
                             // that is freed on the next line.
-                            Anp_List = An2k_Utils.CreateNETListFromAmpList(list_fing_amp);
+                            Amp_List = An2k_Utils.CreateNETListFromAmpList(list_fing_amp);
                             // Native lists are released with the library's own free routine, and
                             // then the managed slot that held their address is freed with
                             // FreeHGlobal. The two allocations come from different allocators.
@@ -133,7 +133,7 @@ namespace AN2K_NET_WRAPPER
                             // When the native side supplied no amputation list, the caller still
                             // receives a non-null, empty list.
                             Marshal.FreeHGlobal(finger_amp_pointer);
-                            Anp_List = new List<NW_AN2K_FING_AMP>();
+                            Amp_List = new List<NW_AN2K_FING_AMP>();
                         }
                         List<NW_AN2K_FING_SEGMENT> NFP_List;
                         segFourMinExt = (IntPtr)An2k_Utils.MarshalToStruct(segFourMinPointer, (typeof(IntPtr)));
@@ -208,7 +208,7 @@ namespace AN2K_NET_WRAPPER
 
                         NW_AN2K_Type14_StoredInfo info = new NW_AN2K_Type14_StoredInfo();
                         info.alternate_quality_list = AltQ_List;
-                        info.amp_list = Anp_List;
+                        info.amp_list = Amp_List;
                         // The length passed when reading each string equals the size of the buffer
                         // allocated for it: comment 136, compression 10, source agency 44.
                         info.comment = An2k_Utils.GetStringFromIntPtr(comment, 136);
