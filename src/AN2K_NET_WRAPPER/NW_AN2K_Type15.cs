@@ -63,7 +63,7 @@ namespace AN2K_NET_WRAPPER
                         // The native side fills these fixed-size output buffers. The same sizes
                         // (10, 44, 136, 10) must be passed to GetStringFromIntPtr below, or the
                         // read goes past the buffer.
-                        IntPtr imp = Marshal.AllocHGlobal(10);
+                        IntPtr comp = Marshal.AllocHGlobal(10);
                         IntPtr sp = Marshal.AllocHGlobal(44);
                         IntPtr comm = Marshal.AllocHGlobal(136);
                         IntPtr ppos = Marshal.AllocHGlobal(10);
@@ -78,12 +78,12 @@ namespace AN2K_NET_WRAPPER
                         int i = NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
 
                         if ((i = An2kdll_NetWrapper.Get_EFTStype15_Info(ref rec, ip_ptr,
-                            out size, out w, out h, out pixel_depth, out res_ppmm, imp, 
+                            out size, out w, out h, out pixel_depth, out res_ppmm, comp, 
                             out imp_int, sp, comm, ppos, pq_ptr_ptr)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                         {
                             NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Get_EFTStype14_Info returned: " + i.ToString();
                             Marshal.FreeHGlobal(ip_ptr);
-                            Marshal.FreeHGlobal(imp);
+                            Marshal.FreeHGlobal(comp);
                             Marshal.FreeHGlobal(sp);
                             Marshal.FreeHGlobal(comm);
                             Marshal.FreeHGlobal(ppos);
@@ -118,7 +118,7 @@ namespace AN2K_NET_WRAPPER
                         info.PalmPosition = An2k_Utils.GetStringFromIntPtr(ppos, 10);
                         info.palm_quality_list = palm_quality_list;
                         info.h = h;
-                        info.ImageCompression = An2k_Utils.GetStringFromIntPtr(imp, 10);
+                        info.ImageCompression = An2k_Utils.GetStringFromIntPtr(comp, 10);
                         info.ImageImpression = imp_int;
                         // The image pointer is read only when size is above 0. When size is 0,
                         // iptr stays zero and the native buffer free below is skipped.
@@ -150,7 +150,7 @@ namespace AN2K_NET_WRAPPER
                         if (!iptr.Equals(IntPtr.Zero)) { An2kdll_NetWrapper.free_ANSI_NIST_buffer(iptr); }
 
                         Marshal.FreeHGlobal(ip_ptr);
-                        Marshal.FreeHGlobal(imp);
+                        Marshal.FreeHGlobal(comp);
                         Marshal.FreeHGlobal(sp);
                         Marshal.FreeHGlobal(comm);
                         Marshal.FreeHGlobal(ppos);

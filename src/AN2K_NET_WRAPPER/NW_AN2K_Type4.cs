@@ -53,7 +53,7 @@ namespace AN2K_NET_WRAPPER
                         // ip_ptr is the cell the native call fills with the address of its image
                         // buffer.
                         IntPtr ip_ptr = An2k_Utils.MarshalToPointer(iptr);
-                        IntPtr imp = Marshal.AllocHGlobal(10);
+                        IntPtr comp = Marshal.AllocHGlobal(10);
 
                         int size, w, h, imp_int, res;
                         // The native call fills exactly six ints. The array length here has to
@@ -63,11 +63,11 @@ namespace AN2K_NET_WRAPPER
                         int i = NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR;
 
                         if ((i = An2kdll_NetWrapper.Get_EFTStype4_Info(ref rec, ip_ptr,
-                            out size, out imp_int, fl, out res, out w, out h, imp)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
+                            out size, out imp_int, fl, out res, out w, out h, comp)) != NW_AN2K_ERRORS.NW_AN2K_DLL_NO_ERROR)
                         {
                             NW_AN2K_ERRORS.NW_AN2K_DLL_EXCEPTION_STRING = "Get_EFTStype4_Info returned: " + i.ToString();
                             Marshal.FreeHGlobal(ip_ptr);
-                            Marshal.FreeHGlobal(imp);
+                            Marshal.FreeHGlobal(comp);
                             return null;
                         }
 
@@ -82,7 +82,7 @@ namespace AN2K_NET_WRAPPER
                             info.finger_position_list.Add(str);
                         }
                         info.h = h;
-                        info.ImageCompression = An2k_Utils.GetStringFromIntPtr(imp, 10);
+                        info.ImageCompression = An2k_Utils.GetStringFromIntPtr(comp, 10);
                         info.ImageImpression = imp_int;
 
                         // The image is copied only for a positive size and a non-zero native
@@ -114,7 +114,7 @@ namespace AN2K_NET_WRAPPER
                         if (!iptr.Equals(IntPtr.Zero)) { An2kdll_NetWrapper.free_ANSI_NIST_buffer(iptr); }
 
                         Marshal.FreeHGlobal(ip_ptr);
-                        Marshal.FreeHGlobal(imp);
+                        Marshal.FreeHGlobal(comp);
                         return info;
                     }
                     else
